@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Subscriber list for one event type. A handler can be added only once and removed only if
+/// present; both misuses throw.
+/// </summary>
+public class EventBase<T>
+{
+
+  private List<Action<T>> _subscriberHandlers = new List<Action<T>>();
+
+  public void Subscribe(Action<T> eventHandler)
+  {
+    if (eventHandler == null)
+    {
+      throw new ArgumentException("eventHandler is null");
+    }
+
+    lock (_subscriberHandlers)
+    {
+      if (!_subscriberHandlers.Contains(eventHandler))
+      {
+        _subscriberHandlers.Add(eventHandler);
+      }
+      else
+      {
+        throw new ArgumentException("eventHandler is already in the subscribers list");
+      }
+    }
+
+  }
+
+  public void Unsubscribe(Action<T> eventHandler)
+  {
+    if (eventHandler == null)
+    {
+      throw new ArgumentException("eventHandler is null");
+    }
+
+    lock (_subscriberHandlers)
+    {
+      if (_subscriberHandlers.Contains(eventHandler))
+      {
+        _subscriberHandlers.Remove(eventHandler);
+      }
+      else
+      {
+        throw new ArgumentException("eventHandler is not found in the subscribers list");
+      }
+    }
+  }
+
+  /// <summary>
+  /// Handlers run while the lock is held and over the count read at the start, so a handler that
+  /// subscribes or unsubscribes during Publish can skip or break the loop.
+  /// </summary>
+  public void Publish(T argument)
+  {
+    lock (_subscriberHandlers)
+    {
+      for (int i = 0, count = _subscriberHandlers.Count; i < count; i++)
+      {
+        _subscriberHandlers[i].Invoke(argument);
+      }
+    }
+  }
+
+}

@@ -1,0 +1,10 @@
+using Sfs2X.Entities.Data;
+
+/// <summary>
+/// Carries no data. Only its arrival matters.
+/// </summary>
+public class Lobby_BuddyRejectEvent {
+
+	public Lobby_BuddyRejectEvent(ISFSObject data) {
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace UnityThreading
+{
+    public static class ActionExtension
+    {
+        public static Task RunAsync(this Action that)
+        {
+            return RunAsync(that, UnityThreadHelper.TaskDistributor);
+        }
+
+        public static Task RunAsync(this Action that, TaskDistributor target)
+        {
+            return target.Dispatch(that);
+        }
+
+        public static Task AsTask(this Action that)
+        {
+            // create the task
+            return Task.Create(that);
+        }
+
+        public static Task<T> RunAsync<T>(this Func<T> that)
+         {
+            return RunAsync(that, UnityThreadHelper.TaskDistributor);
+         }
+
+        public static Task<T> RunAsync<T>(this Func<T> that, TaskDistributor target)
+        {
+            return target.Dispatch<T>(that);
+        }
+
+        public static Task<T> AsTask<T>(this Func<T> that)
+        {
+            // do create the task
+            return new Task<T>(that);
+        }
+    }
+}
