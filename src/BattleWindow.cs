@@ -90,7 +90,7 @@ public class BattleWindow : UIWindowBase
 
     private void OnStatButtonReleased()
     {
-        _statController.HideStat();
+        _statController.HideStat(false);
     }
 
     private void OnStatButtonPressed()

@@ -300,6 +300,7 @@ public class BuddiesWindow : UIWindowBase
             // Invite rows were never subscribed; removing a handler that was not added does
             // nothing.
             buddyElementTransform.GetComponent<BuddyElement>().BuddyReadyStatusChanged -= OnBuddyReadyStatusChanged;
+            buddyElementTransform.GetComponent<BuddyElement>().DeInit();
             buddyElementTransform.SetParent(_buddyFreeTransform);
             buddyElementTransform.gameObject.SetActive(false);
         }

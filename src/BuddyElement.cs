@@ -95,6 +95,7 @@ public class BuddyElement : MonoBehaviour
         _positiveButton.gameObject.SetActive(true);
         _negativeButton.gameObject.SetActive(true);
         _fightWithToggle.gameObject.SetActive(false);
+        _onlineToggle.gameObject.SetActive(false);
 
         _positiveButton.onClick.AddListener(PositiveButtonHandler);
 
@@ -135,7 +136,7 @@ public class BuddyElement : MonoBehaviour
         transform.SetParent(_freePool);
     }
 
-    private void DeInit()
+    public void DeInit()
     {
         _positiveButton.onClick.RemoveListener(PositiveButtonHandler);
         _negativeButton.onClick.RemoveListener(NegativeButtonHandler);

@@ -108,7 +108,7 @@ public class ChooseBattleWindow : UIWindowBase
 
     private void BackButtonHandler()
     {
-        EntryPoint.Instance.OpenGameMenuWindow();
+        EntryPoint.Instance.OpenGameMenuWindow(false);
     }
 
     /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Sfs2X.Entities;
 using Sfs2X.Requests;
 using UnityEngine;
-using AssetsController;
-using Ball;
 using Newtonsoft.Json;
 using RSG;
 using Sfs2X.Entities.Data;

@@ -4,6 +4,8 @@ public enum CreatureType
 	Dwarf = 1,
 	Ork = 2,
 	Skeleton = 3,
+	Man = 4,
+	Woman = 5,
 }
 
 public enum MagicType

@@ -1,5 +1,3 @@
-using Lib.Utilities.Encoding;
-using Lib.Utilities.Extensions;
 using Newtonsoft.Json;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;

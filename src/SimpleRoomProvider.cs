@@ -1,7 +1,6 @@
 using RSG;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Variables;
-using Stores;
 
 /// <summary>
 /// Thin adapter that forwards room creation and joins to the network facade.

@@ -140,7 +140,7 @@ public class UnitViewSound : MonoBehaviour
                 return JumpSkeletonClipName;
             }
         }
-        return DeathManClipName;
+        return JumpManClipName;
     }
 
     private string GetRoarClipName(CreatureType creatureType)
@@ -160,7 +160,7 @@ public class UnitViewSound : MonoBehaviour
                 return RoarSkeletonClipName;
             }
         }
-        return DeathManClipName;
+        return RoarManClipName;
     }
 
     private void PlaySound(string channelName, string clipName, bool enableRandomizing = false)

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the file store; nothing uses it through this type.
+/// </summary>
+public interface IPersistenceController
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Lends AudioSources to the sound manager.
+/// </summary>
+public interface ISoundSource
+{
+    AudioSource GetAudioSource();
+
+    void ReleaseAudioSource(AudioSource source);
+}

@@ -1,0 +1,31 @@
+// Stands in for the Lunar Mobile Console plugin (LunarConsolePlugin): Show prints the last lines
+// recorded with Log instead of opening an on-screen console.
+using System;
+using System.Collections.Generic;
+
+namespace LunarConsolePlugin
+{
+    public static class LunarConsole
+    {
+        private const int MaxLines = 50;
+        private static readonly Queue<string> _lines = new Queue<string>();
+
+        public static void Log(string line)
+        {
+            lock (_lines)
+            {
+                _lines.Enqueue(line);
+                if (_lines.Count > MaxLines) _lines.Dequeue();
+            }
+        }
+
+        public static void Show()
+        {
+            lock (_lines)
+            {
+                Console.WriteLine("--- console: last " + _lines.Count + " lines ---");
+                foreach (var line in _lines) Console.WriteLine(line);
+            }
+        }
+    }
+}
