@@ -1,7 +1,7 @@
 // Stands in for the Lunar Mobile Console plugin (LunarConsolePlugin): Show prints the last lines
-// recorded with Log instead of opening an on-screen console.
-using System;
+// recorded with Log (to the engine's output) instead of opening an on-screen console.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace LunarConsolePlugin
 {
@@ -10,6 +10,7 @@ namespace LunarConsolePlugin
         private const int MaxLines = 50;
         private static readonly Queue<string> _lines = new Queue<string>();
 
+        /// <summary>Records a line; only the last MaxLines are kept.</summary>
         public static void Log(string line)
         {
             lock (_lines)
@@ -23,8 +24,8 @@ namespace LunarConsolePlugin
         {
             lock (_lines)
             {
-                Console.WriteLine("--- console: last " + _lines.Count + " lines ---");
-                foreach (var line in _lines) Console.WriteLine(line);
+                Engine.Out.WriteLine("--- console: last " + _lines.Count + " lines ---");
+                foreach (var line in _lines) Engine.Out.WriteLine(line);
             }
         }
     }

@@ -160,13 +160,6 @@ namespace RSG
             return promise;
         }
 
-        public static IPromise<T> Rejected(Exception exception)
-        {
-            var promise = new Promise<T>();
-            promise.Reject(exception);
-            return promise;
-        }
-
         public void Resolve(T value)
         {
             _value = value;
