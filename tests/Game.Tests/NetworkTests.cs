@@ -14,6 +14,7 @@ public class NetworkTests : IDisposable
 {
     private readonly GameServer _server = new GameServer(0);
     private readonly List<NetworkCore> _cores = new List<NetworkCore>();
+    private readonly List<NetworkFacade> _facades = new List<NetworkFacade>();
 
     public NetworkTests()
     {
@@ -23,6 +24,7 @@ public class NetworkTests : IDisposable
     public void Dispose()
     {
         _cores.ForEach(core => core.Dispose());
+        _facades.ForEach(facade => facade.Deinit());
         _server.Stop();
     }
 
@@ -41,6 +43,7 @@ public class NetworkTests : IDisposable
         {
             Assert.True(DateTime.UtcNow < end, "timed out");
             _cores.ForEach(core => core.Update());
+            _facades.ForEach(facade => facade.Update());
             Thread.Sleep(5);
         }
     }
@@ -81,32 +84,51 @@ public class NetworkTests : IDisposable
         return core;
     }
 
-    [Fact]
-    public void SignUpThenLoginCarriesUserData()
+    private NetworkFacade NewFacade()
     {
-        SignUp("alice", "secret");
-        var data = (ISFSObject)LogIn("alice", "secret").User.GetVariable("data").Value;
-
-        Assert.Equal(_server.FindAccountByLogin("alice").Id, data.GetInt("id"));
-        Assert.Equal("alice", data.GetUtfString("login"));
-        Assert.Equal("secret", data.GetUtfString("password"));
-        Assert.NotNull(data.GetSFSObject("publicInfo"));
+        var facade = new NetworkFacade();
+        facade.Init(new NetworkParams("localhost", _server.Port, "GameExtension", "GameExtension.Main", "battles",
+            "GameZone", "RegistrationZone", 4, new List<string>()));
+        _facades.Add(facade);
+        return facade;
     }
 
     [Fact]
-    public void TakenLoginAndWrongPasswordAreRefusedWithAMessage()
+    public void FacadeRegistersThenLogsInWithUserDataAndRefusesAWrongPassword()
     {
-        SignUp("alice", "secret");
-        NetworkCore registration = NewCore(_server.Port);
-        Await(registration.Connect("RegistrationZone"));
-        Await(registration.Login("EmptyLogin", "EmptyPassword"));
-        Assert.Contains("taken", Await(registration.SignUp("alice", "other")).Message);
+        NetworkFacade facade = NewFacade();
+        Assert.Null(Await(facade.Register("alice", "secret")));
+        Assert.Null(Await(facade.Login("alice", "secret")));
 
-        NetworkCore core = NewCore(_server.Port);
-        Await(core.Connect("GameZone"));
-        Exception error = Await(core.Login("alice", "wrong"));
-        Assert.Equal("Wrong password", error.Message);
-        Assert.False(error.Data.Contains("connectionError"));
+        Assert.Equal(_server.FindAccountByLogin("alice").Id, facade.UserData.GetInt("id"));
+        Assert.Equal(("alice", "secret"), (facade.UserData.GetUtfString("login"), facade.UserData.GetUtfString("password")));
+        Assert.NotNull(facade.UserData.GetSFSObject("publicInfo"));
+        Assert.Equal("Wrong password", Await(NewFacade().Login("alice", "wrong")).Message);
+        Assert.Contains("taken", Await(NewFacade().Register("alice", "other")).Message);
+    }
+
+    [Fact]
+    public void FastLoopCommandIsDispatchedLocallyOnceAndItsEchoIsDropped()
+    {
+        NetworkFacade alice = NewFacade(), bob = NewFacade();
+        Await(alice.Register("alice", "secret"));
+        Await(bob.Register("bob", "secret"));
+        Await(alice.Login("alice", "secret"));
+        Await(bob.Login("bob", "secret"));
+        Await(alice.CreateRoom("abcde|1"));
+        Await(bob.JoinRoom("abcde|1"));
+        var aliceSaw = new List<string>();
+        var bobSaw = new List<string>();
+        alice.BindResponse(Battle_UserPublicMessageCommand.CMD, data => aliceSaw.Add(data.GetUtfString("message")));
+        bob.BindResponse(Battle_UserPublicMessageCommand.CMD, data => bobSaw.Add(data.GetUtfString("message")));
+
+        alice.SendCommand(new Battle_UserPublicMessageCommand(1, "soft_appearence_default", "alice", "hi"));
+        Assert.Equal(new[] { "hi" }, aliceSaw);
+        PumpUntil(() => bobSaw.Count == 1);
+        bob.SendCommand(new Battle_UserPublicMessageCommand(2, "soft_appearence_default", "bob", "yo"));
+        PumpUntil(() => aliceSaw.Count == 2);
+
+        Assert.Equal(new[] { "hi", "yo" }, aliceSaw);
     }
 
     [Fact]
