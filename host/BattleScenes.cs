@@ -8,8 +8,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Registers the four battle scenes (one layout: a 20x20 ground, 4 spawn points, weapon point 0 for bare
-/// hands plus 3 weapons, 2 monster key points) and builds the BattleWindow prefab.
+/// Registers the four battle scenes (one layout: a 40x40 ground, since a throw flies about 12 units;
+/// 4 spawn points; weapon point 0 for bare hands plus 3 weapons; 2 monster key points) and builds the
+/// BattleWindow prefab.
 /// </summary>
 public static class BattleScenes
 {
@@ -52,7 +53,7 @@ public static class BattleScenes
         var ground = Node("Ground", null, new Vector3(0f, -0.5f, 0f));
         ground.layer = LayerMask.NameToLayer(GameConstants.EnvironmentLayer);
         ground.tag = GroundTag;
-        ground.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 20f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
 
         // The controller moves the rig, the shake moves the wrapper under it, the camera sits in that.
         var rig = Node("CameraRig", null, new Vector3(0f, 10f, -10f));
@@ -74,7 +75,7 @@ public static class BattleScenes
             AddWeaponPoint(zone, 0, WeaponType.Empty, -10f, 1.5f, 2f, Vector3.zero),
         };
         var keyPoints = Enumerable.Range(0, 2).Select(i => {
-            var point = Node("MonsterKeyPoint" + i, zone.transform, new Vector3(0f, 0f, i == 0 ? 3f : -3f)).AddComponent<MonsterKeyPoint>();
+            var point = Node("MonsterKeyPoint" + i, zone.transform, i == 0 ? new Vector3(-3f, 0f, 3f) : new Vector3(3f, 0f, -3f)).AddComponent<MonsterKeyPoint>();
             Engine.SetField(point, "_id", i);
             return point;
         }).ToList();

@@ -23,7 +23,7 @@ public static class GameSetup
         _itemInfos = CreateItemInfos();
         _clipPairs = CreateClipPairs();
         Engine.RegisterScene("LobbyScene", BuildLobbyScene);
-        // BattleScenes.Register();
+        BattleScenes.Register();
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ public static class GameSetup
             CreateMagicSchoolWindow(),
             CreateChooseBattleWindow(),
             CreateBuddiesWindow(),
-            Window<BattleWindow, BattleLocalization>(),
+            BattleScenes.CreateBattleWindowPrefab(),
             Window<RateUsWindow, RateUsLocalization>(),
             Window<DevUsWindow, DevUsLocalization>(),
         });
