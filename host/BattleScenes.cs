@@ -15,9 +15,9 @@ using UnityEngine.UI;
 public static class BattleScenes
 {
     /// <summary>The tag of the ground, which MagicNavigator aims at.</summary>
-    public const string GroundTag = "Ground";
+    const string GroundTag = "Ground";
     /// <summary>The emoji ids: the names of EmojiDataHolder's sprites and the ids of the emoji buttons.</summary>
-    public static readonly string[] EmojiIds = { "smile", "laugh", "angry", "cry" };
+    static readonly string[] EmojiIds = { "smile", "laugh", "angry", "cry" };
 
     public static void Register()
     {

@@ -203,7 +203,7 @@ public static class GameSetup
             {
                 info.magicType = (MagicType)Enum.Parse(typeof(MagicType), parts[2], true);
                 info.magicLevel = int.Parse(parts[3]);
-                info.magicImpact = 20 + 15 * info.magicLevel;
+                info.magicImpact = -(20 + 15 * info.magicLevel);
                 info.magicRange = 3 + info.magicLevel;
                 info.itemName = info.magicType + " " + (info.magicLevel + 1);
                 info.itemDescription = "item." + id + ".description";
