@@ -156,11 +156,11 @@ public class ServerExtensionTests : IDisposable
     {
         Player[] players = TwoInBattle();
         players[0].Sfs.Send(new ExtensionRequest("weaponTake", Obj("spawnPointId", 5), players[0].Room));
-        players[1].Sfs.Send(new ExtensionRequest("weaponTake", Obj("spawnPointId", 5), players[1].Room));
         Assert.Equal(5, players[1].Await("weaponDelete").GetInt("spawnPointId"));
         ISFSObject change = players[1].Await("weaponChange");
         Assert.Equal(players[0].Id, change.GetInt("id"));
         Assert.Equal(5, change.GetSFSObject("weapon").GetInt("spawnPointId"));
+        players[1].Sfs.Send(new ExtensionRequest("weaponTake", Obj("spawnPointId", 5), players[1].Room));
         players[1].Ask("getServerVersion", new SFSObject());
         Assert.DoesNotContain(players[1].Received, message => message.Key == "weaponChange");
     }
