@@ -67,6 +67,8 @@ namespace StandInServer
         public const string SignUpCommand = "$SignUp.Submit";
         public const string BuddyIdVariable = "$buddyId";
         public const float TickSeconds = 0.1f;
+        /// <summary>Rooms a zone holds at most; a creation beyond it is refused (a zone's room limit).</summary>
+        public const int MaxRooms = 100;
 
         private readonly object _lock = new object();
         private readonly List<Account> _accounts = new List<Account>();
@@ -323,9 +325,11 @@ namespace StandInServer
         private void CreateRoom(Session session, ISFSObject request)
         {
             string name = request.GetUtfString("name");
-            if (string.IsNullOrEmpty(name) || _rooms.Exists(r => r.Zone == session.Zone && r.Name == name))
+            string error = string.IsNullOrEmpty(name) || _rooms.Exists(r => r.Zone == session.Zone && r.Name == name) ? "The room name " + name + " is empty or taken"
+                : _rooms.FindAll(r => r.Zone == session.Zone).Count >= MaxRooms ? "The zone holds its limit of " + MaxRooms + " rooms" : null;
+            if (error != null)
             {
-                Write(session, Message("roomCreationError", "errorMessage", "The room name " + name + " is empty or taken"));
+                Write(session, Message("roomCreationError", "errorMessage", error));
                 return;
             }
             var room = new ServerRoom
