@@ -166,6 +166,8 @@ public static class BattleScenes
             return widget;
         }).ToArray());
 
+        Engine.SetField(Field<EmojiReceiverView>(emoji, "_emojiReceiverView"), "_emojiRecordWidgetPrefab", Prefab<EmojiRecordWidget>("EmojiRecord"));
+
         var journalView = Field<JournalView>(Field<JournalController>(window, "_journalController"), "_journalViewInstance");
         Engine.SetField(journalView, "_journalRecordPrefab", Prefab<JournalRecord>("JournalRecord"));
 

@@ -98,6 +98,7 @@ public static class GameSetup
     private static LeaderboardWindow CreateLeaderboardWindow()
     {
         var window = Window<LeaderboardWindow, LeaderboardLocalization>();
+        Engine.SetField(window.GetComponent<LeaderboardLocalization>(), "_noLeadersFound", Engine.GetField<Text>(window, "_noLeadersFound"));
         Engine.SetField(window, "_entryPrefab", Engine.CreatePrefab("LeaderboardEntryView").AddComponent<LeaderboardEntryView>());
         return window;
     }
@@ -134,6 +135,7 @@ public static class GameSetup
         Engine.SetField(grid, "_magicWidgetPrefab", Engine.CreatePrefab("MagicWidget").AddComponent<MagicWidget>());
         var tooltip = Engine.GetField<MagicTooltip>(window, "_magicToolTip");
         Engine.SetField(tooltip, "_wrapper", tooltip.gameObject.AddComponent<CanvasGroup>());
+        Engine.SetField(tooltip, "_topAnchor", window.transform);
         return window;
     }
 

@@ -14,6 +14,9 @@ public class EmojiController : MonoBehaviour
     private EmojiSenderView _emojiSenderView;
 
     [SerializeField]
+    private EmojiReceiverView _emojiReceiverView;
+
+    [SerializeField]
     private EmojiReceiverViewSound _emojiReceiverViewSound;
 
     [SerializeField]
@@ -40,6 +43,7 @@ public class EmojiController : MonoBehaviour
         _emojiSenderView.Init();
         _emojiSenderView.Clicked += OnEmojiSenderClicked;
 
+        _emojiReceiverView.Init(EmojiReceiverView.ExpirationTime, EmojiReceiverView.RecordsLimit);
         _emojiReceiverViewSound.Init(EntryPoint.Instance.SoundManager, _emojiModel);
 
         _showEmojiButton.onClick.AddListener(ShowEmojiChooser);
@@ -56,6 +60,7 @@ public class EmojiController : MonoBehaviour
         var emojiPicture = _emojiDataHolder.GetEmojiPicture(emojiId);
         var e = new Battle_PlayerEmojiAddedEvent(actorId, emojiPicture);
         EventController.Instance.GetEvent<Battle_PlayerEmojiAddedEvent>().Publish(e);
+        _emojiReceiverView.AddItem(new EmojiRecordContext(nick, emojiPicture));
     }
 
     private void OnEmojiSenderClicked(string emojiId)
@@ -92,6 +97,7 @@ public class EmojiController : MonoBehaviour
         _emojiSenderView.Clicked -= OnEmojiSenderClicked;
         _emojiSenderView.DeInit();
 
+        _emojiReceiverView.DeInit();
         _emojiReceiverViewSound.DeInit();
 
         _emojiModel.EmojiAdded -= OnEmojiAdded;

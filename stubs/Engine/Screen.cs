@@ -17,7 +17,9 @@
 //   wait SECONDS          runs frames for that much game time
 //   quit                  Application.Quit
 // NAME is an object name or a path of names ending in it, e.g. AuthWindow/_loginButton (each step may
-// also be a component type name, and may skip levels). It resolves among active live objects.
+// also be a component type name, and may skip levels). It resolves among active live objects; NAME#3 is
+// the 3rd match in hierarchy order, the number the screen prints after a control whose name repeats.
+// An image with a picture prints as <picture name>.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -147,11 +149,20 @@ namespace UnityEngine {
     }
 
     static GameObject Find(string path) {
-      var steps = path.Split('/');
-      var found = Engine.LiveObjects().Where(go => go.activeInHierarchy && !go._dying && Matches(go, steps)).ToList();
-      if (found.Count == 0) Print($"no such object: {path}");
-      else if (found.Count > 1) Print($"{path} matches {found.Count} objects, using {PathOf(found[0])}");
-      return found.FirstOrDefault();
+      var hash = path.LastIndexOf('#');
+      var index = hash > 0 && int.TryParse(path.Substring(hash + 1), out var n) ? n : 0;
+      var steps = (index > 0 ? path.Substring(0, hash) : path).Split('/');
+      var found = Shown().Where(go => Matches(go, steps)).ToList();
+      if (found.Count < Math.Max(index, 1)) Print($"no such object: {path}");
+      else if (index == 0 && found.Count > 1) Print($"{path} matches {found.Count} objects, using {PathOf(found[0])} (NAME#2 picks the 2nd)");
+      return found.ElementAtOrDefault(Math.Max(index, 1) - 1);
+    }
+
+    /// <summary>Active live objects in hierarchy order (roots in creation order, children depth first).</summary>
+    static IEnumerable<GameObject> Shown() {
+      IEnumerable<GameObject> Tree(GameObject go) => go.activeInHierarchy && !go._dying
+        ? new[] { go }.Concat(go.transform._children.SelectMany(child => Tree(child.gameObject))) : Enumerable.Empty<GameObject>();
+      return Engine.LiveObjects().Where(go => go.transform._parent == null).ToList().SelectMany(Tree);
     }
 
     static bool Matches(GameObject go, string[] steps) {
@@ -171,7 +182,11 @@ namespace UnityEngine {
 
     // ----- what is shown -----
 
+    static Dictionary<GameObject, int> _numbers;   // the NAME#N number of objects whose name repeats
+
     internal static void ShowIfChanged() {
+      _numbers = Shown().GroupBy(go => go.name).Where(g => g.Count() > 1)
+        .SelectMany(g => g.Select((go, i) => (go, i))).ToDictionary(p => p.go, p => p.i + 1);
       var groups = new List<(string window, List<string> items)>();
       foreach (var root in Engine.LiveObjects().Where(go => go.transform._parent == null).ToList()) Walk(root, "(screen)", groups);
       var lines = groups.Where(g => g.items.Count > 0).Select(g => g.window + ": " + string.Join(" ", g.items)).ToList();
@@ -204,12 +219,14 @@ namespace UnityEngine {
 
     static string Describe(Component c) {
       if (c is Behaviour b && !b.enabled) return null;
+      var name = _numbers.TryGetValue(c.gameObject, out var number) ? c.name + "#" + number : c.name;
       switch (c) {
         case Text t when t.text.Trim() != "": return "\"" + t.text.Replace("\r", "").Replace("\n", " / ") + "\"";
-        case Button button: return button.interactable ? $"[{c.name}]" : $"[{c.name} disabled]";
-        case InputField f: return $"{c.name}=\"{f.text}\"" + (f.interactable ? "" : " (disabled)");
-        case Toggle toggle: return $"{c.name}={(toggle.isOn ? "on" : "off")}";
-        case Slider s: return $"{c.name}={s.value.ToString("0.00", CultureInfo.InvariantCulture)}";
+        case Image image when image.sprite != null: return "<" + image.sprite.name + ">";
+        case Button button: return button.interactable ? $"[{name}]" : $"[{name} disabled]";
+        case InputField f: return $"{name}=\"{f.text}\"" + (f.interactable ? "" : " (disabled)");
+        case Toggle toggle: return $"{name}={(toggle.isOn ? "on" : "off")}";
+        case Slider s: return $"{name}={s.value.ToString("0.00", CultureInfo.InvariantCulture)}";
       }
       return null;
     }

@@ -9,10 +9,11 @@ namespace StandInServer
 {
     public partial class GameServer
     {
-        public const float MonsterModeStartDelay = 60f;
-        public const float RespawnDelay = 3f;
         public const float WeaponRespawnDelay = 10f;
-        public const float KeyHoldTime = 30f;
+        // Settable, so a test can shorten them.
+        public static float MonsterModeStartDelay = 60f;
+        public static float RespawnDelay = 3f;
+        public static float KeyHoldTime = 30f;
         public const float MaxHealth = 100f;
 
         /// <summary>One fighter in a battle room.</summary>
@@ -58,8 +59,9 @@ namespace StandInServer
             ISFSObject playersSync = new SFSObject();
             playersSync.PutSFSArray("playersList", players);
             SendToRoom(room, "playersSync", playersSync);
+            // Point 0 (bare hands) is never a pickup, so it is listed as not in place with the taken ones.
             ISFSArray weapons = new SFSArray();
-            foreach (int pointId in state.TakenWeapons.Keys) weapons.AddSFSObject(WeaponPoint(pointId));
+            foreach (int pointId in state.TakenWeapons.Keys.Prepend(0)) weapons.AddSFSObject(WeaponPoint(pointId));
             ISFSObject weaponsSync = new SFSObject();
             weaponsSync.PutSFSArray("weaponsList", weapons);
             Send(s, "weaponsSync", weaponsSync);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using StandInServer;
 using UnityEngine;
@@ -33,9 +34,11 @@ public sealed class GameDriver : IDisposable
         Start();
     }
 
-    /// <summary>Starts the game again, keeping the data folder and the server, as a second launch.</summary>
+    /// <summary>Starts the game again, keeping the data folder and the server, as a second launch. The
+    /// game's event hub is a static of the process, so it starts empty as in a new process.</summary>
     public void Start()
     {
+        typeof(EventController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Engine.Out = _out;
         Engine.Reset();
         GameSetup.Register();
