@@ -60,6 +60,17 @@ public class LobbyJobTests
         Assert.True(GameUIController.GetWindowInstance(shows).gameObject.activeSelf, shows + " is not shown");
     }
 
+    /// <summary>Increments are sent without a reply, so a test waits until the leaderboard holds them.</summary>
+    private static void WaitForScore(GameDriver game, ILeaderboardService service, int score)
+    {
+        var seen = -1;
+        game.WaitUntil(() =>
+        {
+            service.GetSelfLeaderboard(GameConstants.LeaderboardStatistic).Done(entry => seen = entry.Score, error => { });
+            return seen == score;
+        }, "a score of " + score);
+    }
+
     [Fact]
     public void SettingsAreStoredAppliedAndShownOnTheNextStart()
     {
@@ -124,6 +135,7 @@ public class LobbyJobTests
             ToMenu(game);
             var bob = new LeaderboardService(GameConstants.TitleId);
             bob.ConnectWithUniqueId("bob").Then(() => bob.SetUserName("Bob")).Done(() => bob.IncrementUserStatistic("kills", 5));
+            WaitForScore(game, bob, 5);
             game.Type("click _profileButton");
             game.WaitFor("_nickField=\"" + Me(game).Login + "\"");
             game.Type("type _nickField Alice", "click _leaderButton");
@@ -132,6 +144,7 @@ public class LobbyJobTests
 
             ReturnFromBattle(game, 1, "GameMenuWindow");
             ReturnFromBattle(game, 1, "GameMenuWindow");
+            WaitForScore(game, EntryPoint.Instance.LeaderboardService, 2);
             game.Type("click _profileButton");
             game.WaitFor("-- screen --\nGameUIController/ProfileWindow:");
             game.Type("click _leaderButton");
