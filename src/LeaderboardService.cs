@@ -5,6 +5,7 @@ using System.Threading;
 using RSG;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
+using UnityEngine;
 
 /// <summary>
 /// Talks to the leaderboard of the game server at GameConstants.PROD_HOST and PROD_PORT: one short
@@ -43,7 +44,7 @@ public class LeaderboardService : ILeaderboardService
         {
             request.PutUtfString("stat", statistic);
             request.PutInt("amount", amount);
-        }, reply => { }, error => Console.WriteLine("LeaderboardService: " + error.Message));
+        }, reply => { }, error => Debug.Log("LeaderboardService: " + error.Message));
     }
 
     public IPromise<LeaderboardResult> GetLeaderboard(string statistic, int maxCount)

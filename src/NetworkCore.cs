@@ -6,6 +6,7 @@ using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
+using UnityEngine;
 
 /// <summary>
 /// Wraps the SmartFox client: its requests become promises and its events plain C# events. Both are
@@ -259,7 +260,7 @@ public class NetworkCore
     {
         if (_dontLogCommands == null || !_dontLogCommands.Contains(cmd))
         {
-            Console.WriteLine("NetworkCore: " + direction + " " + cmd);
+            Debug.Log("NetworkCore: " + direction + " " + cmd);
         }
     }
 

@@ -21,6 +21,22 @@ namespace UnityEngine {
     public static void Quit() => Engine.QuitRequested = true;
   }
 
+  /// <summary>The game's log: each line is printed and the recent ones are kept for an in-game console.</summary>
+  public static class Debug {
+    const int KeptLines = 50;
+    static readonly Queue<string> _recent = new Queue<string>();
+
+    public static void Log(object message) {
+      lock (_recent) {
+        _recent.Enqueue(message.ToString());
+        if (_recent.Count > KeptLines) _recent.Dequeue();
+      }
+      Engine.Out.WriteLine(message);
+    }
+
+    public static string[] RecentLines { get { lock (_recent) return _recent.ToArray(); } }
+  }
+
   /// <summary>Saved values, kept in playerprefs.txt in the data folder (one "key TAB value" a line).</summary>
   public static class PlayerPrefs {
     static Dictionary<string, float> _values;

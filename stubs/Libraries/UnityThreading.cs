@@ -9,19 +9,19 @@ namespace UnityThreading
     /// <summary>A thread-safe queue of work for the main thread, run by UnityThreadHelper's Update.</summary>
     public class Dispatcher
     {
-        private readonly ConcurrentQueue<Action> _queue = new ConcurrentQueue<Action>();
+        private readonly ConcurrentQueue<(int frame, Action action)> _queue = new ConcurrentQueue<(int, Action)>();
 
         public void Dispatch(Action action)
         {
-            _queue.Enqueue(action);
+            _queue.Enqueue((UnityEngine.Time.frameCount, action));
         }
 
-        /// <summary>Runs the work queued before this call; work queued meanwhile waits for the next one.</summary>
+        /// <summary>Runs the work queued before this frame; work queued during it waits for the next one.</summary>
         internal void ProcessQueued()
         {
-            for (int count = _queue.Count; count > 0 && _queue.TryDequeue(out var action); count--)
+            while (_queue.TryPeek(out var queued) && queued.frame != UnityEngine.Time.frameCount && _queue.TryDequeue(out queued))
             {
-                action();
+                queued.action();
             }
         }
     }

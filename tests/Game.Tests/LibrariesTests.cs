@@ -67,10 +67,21 @@ public class LibrariesTests
         Assert.Same(failure, Assert.Throws<InvalidOperationException>(() => source.Then(value => { }).Done(value => { })));
     }
 
+    private class DispatchingInFirstFrame : MonoBehaviour
+    {
+        public bool Ran;
+
+        private void Update()
+        {
+            if (Time.frameCount == 1) UnityThreadHelper.Dispatcher.Dispatch(() => Ran = true);
+        }
+    }
+
     [Fact]
     public void DispatchedActionRunsOnTheMainThreadAtTheNextFrame()
     {
         Engine.Reset();
+        var earlier = new GameObject("earlier").AddComponent<DispatchingInFirstFrame>();
         UnityThreadHelper.EnsureHelper();
         int mainThread = Environment.CurrentManagedThreadId;
         int ranOn = 0;
@@ -82,6 +93,9 @@ public class LibrariesTests
         Engine.Step();
 
         Assert.Equal(mainThread, ranOn);
+        Assert.False(earlier.Ran);
+        Engine.Step();
+        Assert.True(earlier.Ran);
     }
 
     [Fact]
