@@ -99,6 +99,7 @@ public class ProductScroller : MonoBehaviour
 
     /// <summary>
     /// Stops at LastPageIndex and 0, so FlipPage only ever gets an index inside the pager's range.
+    /// The first widget of the new page takes focus, so the big preview shows what it would buy.
     /// </summary>
     public void FlipForward()
     {
@@ -106,6 +107,7 @@ public class ProductScroller : MonoBehaviour
             return;
 
         _pager.FlipPage(_pager.CurrentPageIndex + 1);
+        OnPreviewWidgetClicked(_previewWidgets[0]);
     }
 
     public void FlipBackward()
@@ -114,6 +116,7 @@ public class ProductScroller : MonoBehaviour
             return;
 
         _pager.FlipPage(_pager.CurrentPageIndex - 1);
+        OnPreviewWidgetClicked(_previewWidgets[0]);
     }
 
     /// <summary>

@@ -165,6 +165,7 @@ public class LobbyJobTests
             game.WaitFor("\"150 gold\"");
             game.Type("click _nextProductButton");
             game.WaitFor("\"Piraty\" <soft_appearence_piraty> \"155\" [_actionButton#1] \"Smarty\"");
+            game.WaitFor("\"155 gold\" [_buyButton disabled]");
             game.Type("click _prevProductButton", "click _actionButton#1", "click _buyButton");
             game.WaitFor("\"" + string.Format(GameDriver.Text("window.confirmation.purchase_success_message"), "Granny") + "\"");
             game.WaitFor("\"50 gold\"");
