@@ -217,7 +217,6 @@ namespace UnityEngine {
       get => localPosition;
       set => localPosition = new Vector3(value.x, value.y, localPosition.z);
     }
-    public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
     public Rect rect => new Rect(-_sizeDelta.x / 2, -_sizeDelta.y / 2, _sizeDelta.x, _sizeDelta.y);
   }
 
