@@ -152,7 +152,7 @@ public class BattleJobTests : IDisposable
     {
         StandInFront(game, bob, 1f);
         bob.Send(new Battle_ChangePlayerHPCommand(bob.Id, bob.Id, 5f - Unit(bob.Id).Health));
-        bob.Await("hpChange");
+        bob.Await("hpChange", senderId: bob.Id);
         game.Type("click _actionController");
         Assert.Equal(MyId, bob.Await("playerDead").GetInt("id"));
         game.WaitUntil(() => Unit(bob.Id) == null, "bob's death");
@@ -209,13 +209,13 @@ public class BattleJobTests : IDisposable
             Assert.Single(bob.All("effect", MyId), effect => effect.GetInt("effectType") == (int)Battle_EffectType.Jump);
 
             bob.Send(new Battle_ChangePlayerHPCommand(bob.Id, MyId, -30f));
-            bob.Await("hpChange");
+            bob.Await("hpChange", senderId: bob.Id);
             var nick = Unit(MyId).Nick;
             game.WaitFor("\"" + nick + "\" \"70\"");
             game.Type("click _emotionController", "wait 0.5", "click _actionController", "wait 2");
             Assert.Equal((int)Battle_EffectType.Emotion, bob.All("effect", MyId).Single().GetInt("effectType"));
             Assert.Empty(bob.All("hpChange", MyId));
-            var heal = bob.Await("hpChange");
+            var heal = bob.Await("hpChange", senderId: MyId);
             Assert.Equal((MyId, MyId, 20f), (heal.GetInt("id"), heal.GetInt("targetId"), heal.GetFloat("amount")));
             game.WaitFor("\"" + nick + "\" \"90\"");
         }
@@ -238,7 +238,7 @@ public class BattleJobTests : IDisposable
             game.Type("click _throwController");
             Assert.Equal(MyId, bob.Await("throwWeapon").GetInt("id"));
             game.WaitUntil(() => UnityEngine.Object.FindObjectOfType<ThrownWeapon>() != null, "the projectile");
-            var hit = bob.Await("hpChange");
+            var hit = bob.Await("hpChange", senderId: MyId);
             Assert.Equal((bob.Id, -20f), (hit.GetInt("targetId"), hit.GetFloat("amount")));
             game.WaitFor("\"bob\" \"80\"");
             Assert.Null(UnityEngine.Object.FindObjectOfType<ThrownWeapon>());
