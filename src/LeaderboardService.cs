@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
-using System.Threading;
+using System.Threading.Tasks;
 using RSG;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
@@ -9,12 +9,14 @@ using UnityEngine;
 
 /// <summary>
 /// Talks to the leaderboard of the game server at GameConstants.PROD_HOST and PROD_PORT: one short
-/// connection per request, made on a worker thread; the promises settle on the main thread.
+/// connection per request, made on a worker thread one request at a time in the order made, so a read
+/// sees the increments made before it; the promises settle on the main thread.
 /// </summary>
 public class LeaderboardService : ILeaderboardService
 {
     private readonly string _titleId;
     private string _userId;
+    private Task _lastRequest = Task.CompletedTask;
 
     public LeaderboardService(string titleId)
     {
@@ -90,7 +92,7 @@ public class LeaderboardService : ILeaderboardService
         {
             fill(request);
         }
-        ThreadPool.QueueUserWorkItem(state =>
+        _lastRequest = _lastRequest.ContinueWith(previous =>
         {
             try
             {

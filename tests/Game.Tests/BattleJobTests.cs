@@ -422,13 +422,10 @@ public class BattleJobTests : IDisposable
             game.WaitFor(string.Format(GameDriver.Text("window.battle.wanna_quit_message"), 2));
             game.Type("click _acceptButton");
             game.WaitFor("DevUsWindow:");
-            // The increment is sent without a reply, so the score is read until it arrives.
-            int score = 0;
-            game.WaitUntil(() =>
-            {
-                EntryPoint.Instance.LeaderboardService.GetSelfLeaderboard(GameConstants.LeaderboardStatistic).Done(entry => score = entry.Score, error => { });
-                return score == 2;
-            }, "a leaderboard score of 2");
+            int? score = null;
+            EntryPoint.Instance.LeaderboardService.GetSelfLeaderboard(GameConstants.LeaderboardStatistic).Done(entry => score = entry.Score);
+            game.WaitUntil(() => score != null, "the leaderboard");
+            Assert.Equal(2, score);
         }
     }
 

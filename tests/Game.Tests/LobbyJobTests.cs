@@ -60,7 +60,7 @@ public class LobbyJobTests
         Assert.True(GameUIController.GetWindowInstance(shows).gameObject.activeSelf, shows + " is not shown");
     }
 
-    /// <summary>Increments are sent without a reply, so a test waits until the leaderboard holds them.</summary>
+    /// <summary>An increment made after other replies (Bob's) is read until the leaderboard holds it.</summary>
     private static void WaitForScore(GameDriver game, ILeaderboardService service, int score)
     {
         var seen = -1;
