@@ -97,7 +97,7 @@ public class AuthWindow : UIWindowBase
     {
         var userModel = EntryPoint.Instance.UserModel;
         // Billing starts first, then the leaderboard connects under the user's Id; the lobby opens
-        // only if both succeed.
+        // only if both succeed, and a failure of either shows the login error.
         EntryPoint.Instance
             .InitBillingManager()
             .Then(() => EntryPoint.Instance.LeaderboardService.ConnectWithUniqueId(userModel.Id.ToString()))
@@ -105,10 +105,7 @@ public class AuthWindow : UIWindowBase
             {
                 EntryPoint.Instance.OpenGameMenuWindow(true);
             },
-            (exception) =>
-            {
-                //Ignoring
-            });
+            OnLoginFailed);
     }
 
     private void OnLoginFailed(Exception exception)

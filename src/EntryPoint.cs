@@ -231,14 +231,15 @@ public class EntryPoint : MonoBehaviour {
 
   /// <summary>
   /// Billing must finish initialising before the leaderboard connects and the menu opens; a failure
-  /// in either step is swallowed, so the menu then never opens.
+  /// in either step shows the login error, then the auth window.
   /// </summary>
   private void OnLoginSuccess() {  
     this.UserModel.Init(this.NetworkFacade.UserData);
 
     this.InitBillingManager()
       .Then(() => this.LeaderboardService.ConnectWithUniqueId(UserModel.Id.ToString()))
-      .Done(() => OpenGameMenuWindow(true), exception => { });
+      .Done(() => OpenGameMenuWindow(true), exception => GameUIController.ShowConfirmationWindow(
+        "window.confirmation.login_error", exception.Message, null, OpenAuthWindow));
   }
   
   public void OpenGameMenuWindow(bool afterAuth) {

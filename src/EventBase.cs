@@ -52,16 +52,16 @@ public class EventBase<T>
   }
 
   /// <summary>
-  /// Handlers run while the lock is held and over the count read at the start, so a handler that
-  /// subscribes or unsubscribes during Publish can skip or break the loop.
+  /// Handlers run while the lock is held, over a copy of the list taken at the start, so a handler
+  /// may subscribe or unsubscribe during Publish.
   /// </summary>
   public void Publish(T argument)
   {
     lock (_subscriberHandlers)
     {
-      for (int i = 0, count = _subscriberHandlers.Count; i < count; i++)
+      foreach (var handler in _subscriberHandlers.ToArray())
       {
-        _subscriberHandlers[i].Invoke(argument);
+        handler.Invoke(argument);
       }
     }
   }

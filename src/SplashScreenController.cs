@@ -26,9 +26,10 @@ public class SplashScreenController : MonoBehaviour {
   void Start () {
     this._skipButton.onClick.AddListener(this.OnSkipButtonClicked);
     this._splashAnimator.Subscribe(AnimationEvent.OnElementShow, this.OnAnimationComplete);
-    // Hides the splash; GoDiego may run before this Start, and this would then hide it straight
-    // away.
-    this.Reset();
+    // Hides the splash, unless GoDiego has already shown it before this Start.
+    if (this._onComplete == null) {
+      this.Reset();
+    }
   }
 
   public void GoDiego(Action onComplete) {

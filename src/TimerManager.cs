@@ -25,7 +25,7 @@ public class TimerManager : ITimerManager
     public void Update(float deltaTime)
     {
         // Expired timers are removed before their callbacks run, so a callback can set the same
-        // timer again.
+        // timer again; one that an earlier callback dropped is skipped.
         List<string> toRemove_ = new List<string>();
         foreach (var kvp in _timerTimes)
         {
@@ -41,7 +41,8 @@ public class TimerManager : ITimerManager
         }
         foreach (var hashCode_ in toRemove_)
         {
-            var action_ = _timerActions[hashCode_];
+            Action<string> action_;
+            if (!_timerActions.TryGetValue(hashCode_, out action_)) continue;
             _timerActions.Remove(hashCode_);
             _timerTimes.Remove(hashCode_);
             action_(hashCode_);

@@ -70,6 +70,29 @@ public class AccountJobTests
     }
 
     [Fact]
+    public void UnreachableLeaderboardAfterLoginShowsTheLoginErrorOnTheNextStartAndAtSignIn()
+    {
+        using (var game = new GameDriver())
+        {
+            game.ToMenuAsGuest();
+            game.Start();
+            game.WaitUntil(() => EntryPoint.Instance != null, "the game");
+            GameDriver.CutLeaderboard();
+            game.WaitFor("\"" + GameDriver.Text("window.confirmation.login_error") + "\" \"The leaderboard cannot be reached\"");
+            game.WaitFor("[_acceptButton]");
+            game.Type("click _acceptButton");
+            game.WaitFor("AuthWindow:");
+            Register(game, "dave", "secret");
+            game.Type("type _loginField dave", "type _passwordField secret", "click _loginButton");
+            game.WaitFor("\"" + GameDriver.Text("window.confirmation.login_error") + "\" \"The leaderboard cannot be reached\"");
+            game.WaitFor("[_acceptButton]");
+            game.Type("click _acceptButton");
+            game.WaitFor("_loginField=\"\" _passwordField=\"\"");
+            Assert.DoesNotContain("GameMenuWindow:", game.Output.Substring(game.Output.LastIndexOf("SplashScreenController")));
+        }
+    }
+
+    [Fact]
     public void GuestIsRegisteredAndLoggedIn()
     {
         using (var game = new GameDriver())

@@ -514,5 +514,13 @@ public class BattleJobTests : IDisposable
         Assert.Equal(new[] { "b", "a!", "b2" }, fired);
         timers.Update(5f);
         Assert.Equal(3, fired.Count);
+
+        // Of two timers due in one update, whichever fires first drops the other; the rest still fire.
+        timers.SetTimer("x", 1f, name => { fired.Add(name); timers.DropTimer("y"); });
+        timers.SetTimer("y", 1f, name => { fired.Add(name); timers.DropTimer("x"); });
+        timers.SetTimer("z", 1f, name => fired.Add(name));
+        timers.Update(2f);
+        Assert.Equal(5, fired.Count);
+        Assert.Contains("z", fired);
     }
 }

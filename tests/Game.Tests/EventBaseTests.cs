@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 
 public class EventBaseTests
@@ -15,5 +16,19 @@ public class EventBaseTests
         Assert.Equal(5, received);
         channel.Unsubscribe(handler);
         Assert.Throws<ArgumentException>(() => channel.Unsubscribe(handler));
+    }
+
+    [Fact]
+    public void HandlerThatUnsubscribesItselfDuringPublishLeavesTheNextOneReached()
+    {
+        var channel = new EventBase<int>();
+        var received = new List<string>();
+        Action<int> once = null;
+        once = value => { received.Add("once"); channel.Unsubscribe(once); };
+        channel.Subscribe(once);
+        channel.Subscribe(value => received.Add("next"));
+        channel.Publish(1);
+        channel.Publish(2);
+        Assert.Equal(new[] { "once", "next", "next" }, received);
     }
 }

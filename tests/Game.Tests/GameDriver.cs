@@ -97,6 +97,29 @@ public sealed class GameDriver : IDisposable
         WaitFor("GameMenuWindow:");
     }
 
+    /// <summary>From now on the game's leaderboard cannot be reached: every request fails.</summary>
+    public static void CutLeaderboard()
+    {
+        typeof(EntryPoint).GetProperty("LeaderboardService").SetValue(EntryPoint.Instance, new UnreachableLeaderboard());
+    }
+
+    private sealed class UnreachableLeaderboard : ILeaderboardService
+    {
+        private static Exception Failure { get { return new Exception("The leaderboard cannot be reached"); } }
+        public RSG.IPromise ConnectWithUniqueId(string id) { return RSG.Promise.Rejected(Failure); }
+        public RSG.IPromise SetUserName(string name) { return RSG.Promise.Rejected(Failure); }
+        public void IncrementUserStatistic(string statistic, int amount) { }
+        public RSG.IPromise<LeaderboardResult> GetLeaderboard(string statistic, int maxCount) { return Rejected<LeaderboardResult>(); }
+        public RSG.IPromise<LeaderboardEntry> GetSelfLeaderboard(string statistic) { return Rejected<LeaderboardEntry>(); }
+
+        private static RSG.IPromise<T> Rejected<T>()
+        {
+            var promise = new RSG.Promise<T>();
+            promise.Reject(Failure);
+            return promise;
+        }
+    }
+
     private static bool RunFor(float seconds, Func<bool> done)
     {
         var clock = Stopwatch.StartNew();

@@ -84,6 +84,15 @@ public class UiTests
     }
 
     [Fact]
+    public void SplashShownBeforeItsControllerStartedStaysShown()
+    {
+        var splash = new GameObject("Splash").AddComponent<SplashScreenController>();
+        splash.GoDiego(() => { });
+        Engine.Step();
+        Assert.True(Engine.GetField<GameObject>(splash, "_splashScreen").activeSelf);
+    }
+
+    [Fact]
     public void LocalizationTranslatesKnownKeysAndPassesUnknownTextThrough()
     {
         Assert.Equal("Battle", LocalizationManager.Instance.GetLocalization("window.gamemenu.battle"));
