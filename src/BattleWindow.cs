@@ -133,8 +133,8 @@ public class BattleWindow : UIWindowBase
         // Kills are captured before leaving the room so the lobby gets the count even after the
         // battle state is torn down.
         _userFinalKills = _statController.GetKills(EntryPoint.Instance.UserModel.Id);
-        // Only success is handled; if leaving the room fails, the loading window stays up.
-        _connection.LeaveRoom(_battleRoom.Name).Done(OnLeaveRoomSuccess);
+        // If leaving the room fails, the loading window is hidden, so the player can try again.
+        _connection.LeaveRoom(_battleRoom.Name).Done(OnLeaveRoomSuccess, exception => GameUIController.HideLoadingWindow());
     }
 
     private void OnLeaveRoomSuccess()

@@ -150,6 +150,7 @@ public class CameraController : MonoBehaviour
         if (_inited)
         {
             _inited = false;
+            _targetTransform = null;
             EventController.Instance.GetEvent<BattleLocal_ChangeZoomCommand>().Unsubscribe(ChangeZoomCommandHandler);
         }
     }

@@ -16,8 +16,8 @@ public class HitVisualizer : MonoBehaviour
     public void Init()
     {
         EventController.Instance.GetEvent<Battle_PlayerHPChangedEvent>().Subscribe(OnPlayerHPChanged);
-        // Plays the show state once immediately at start.
-        _animator.AnimateImmediate(AnimationEvent.OnElementShow);
+        // Starts hidden; only a hit shows it.
+        _animator.AnimateImmediate(AnimationEvent.OnElementHide);
     }
 
     private void OnPlayerHPChanged(Battle_PlayerHPChangedEvent eventData)

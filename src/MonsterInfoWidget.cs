@@ -73,8 +73,8 @@ public class MonsterInfoWidget : MonoBehaviour
     {
         var t = TimeSpan.FromSeconds(time);
 
-        // Only the seconds field is compared, so 61 s and 1 s look equal; the first update of a
-        // new countdown can be skipped when seconds match.
+        // Only the seconds field is compared, so 61 s and 1 s look equal; a new countdown always
+        // draws its first update.
         if (_secondsLeft == t.Seconds)
         {
             return;
@@ -105,6 +105,7 @@ public class MonsterInfoWidget : MonoBehaviour
     private void StartCountDown(float time)
     {
         _overallDelay = time;
+        _secondsLeft = -1;
         _counterActive = true;
     }
 

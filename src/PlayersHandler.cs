@@ -72,7 +72,7 @@ public class PlayersHandler : MonoBehaviour
     private void OnPlayerThrowReceived(Battle_PlayerThrowEvent data)
     {
         if (!GetPlayer(data.ActorId, out var unitModel)) return;
-        // Throws always use the weapon info of point 0, whatever weapon point the thrower holds.
+        // The thrown weapon is the one held; the thrower is left with the weapon info of point 0.
         var weaponInfo = _battleZone.GetWeaponPointById(0).WeaponInfo;
         unitModel.HandleThrow(data.Position, data.Direction, weaponInfo);
     }

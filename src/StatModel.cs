@@ -101,6 +101,7 @@ public class StatModel
             CurrentStat.Remove(originalActorEntry);
             var updatedActorEntry = new StatEntry(originalActorEntry.Id, originalActorEntry.ModelId, originalActorEntry.Nick,  originalActorEntry.Kills + 1,  originalActorEntry.Deaths);
             CurrentStat.Add(updatedActorEntry);
+            if (originalTargetEntry == originalActorEntry) originalTargetEntry = updatedActorEntry;
         }
 
         if (originalTargetEntry != null)

@@ -114,13 +114,17 @@ public class UnitModelOriginal : UnitModelBase
         _movementVector.z = desiredMove.z * _moveSpeed * _speedCoeff;
 
         // A jump request is used only on a grounded physics step. Gravity is added only while
-        // airborne.
+        // airborne; on the ground the fall speed starts again from one step of it.
         if (_characterController.isGrounded)
         {
             if (_beginJump)
             {
                 _movementVector.y = _jumpSpeed;
                 _beginJump = false;
+            }
+            else
+            {
+                _movementVector.y = Physics.gravity.y * _gravitySpeed * Time.fixedDeltaTime;
             }
         }
         else

@@ -29,7 +29,7 @@ public class UserBagController
     public void UseItemFromBag(string itemId)
     {
         int foundItemCount;
-        if (_userBag.TryGetValue(itemId, out foundItemCount))
+        if (_userBag != null && _userBag.TryGetValue(itemId, out foundItemCount))
         {
             if (foundItemCount != 0)
             {
@@ -42,7 +42,8 @@ public class UserBagController
 
     private void OnPlayerRespawnEventReceived(Battle_PlayerRespawnEvent data)
     {
-        if (data.Player.ActorId == EntryPoint.Instance.UserModel.Id)
+        // Before the bag arrives there is nothing to restore; its arrival fills it.
+        if (data.Player.ActorId == EntryPoint.Instance.UserModel.Id && _initialUserBag != null)
         {
             // A copy, so spending items never alters _initialUserBag.
             _userBag = new Dictionary<string, int>(_initialUserBag);

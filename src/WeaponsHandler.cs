@@ -44,6 +44,8 @@ public class WeaponsHandler : MonoBehaviour
 
     private void AddWeapon(WeaponPoint weaponPoint, bool isSync)
     {
+        // A point whose weapon is still in place keeps it; no second one is created there.
+        if (_battleWeapons.ContainsKey(weaponPoint.Id)) return;
         var modelInstance = Instantiate(_weaponPrefab);
         var viewInstance = modelInstance.GetComponent<WeaponViewBase>();
         var viewSoundInstance = modelInstance.GetComponent<WeaponViewSound>();
@@ -52,10 +54,7 @@ public class WeaponsHandler : MonoBehaviour
         viewInstance.Init(modelInstance);
         viewSoundInstance.Init(EntryPoint.Instance.SoundManager, modelInstance);
         triggerInstance.Init(modelInstance);
-        // A second weapon at the same point is still created but not tracked, so a delete removes
-        // only the first.
-        if (!_battleWeapons.ContainsKey(weaponPoint.Id))
-            _battleWeapons.Add(weaponPoint.Id, modelInstance);
+        _battleWeapons.Add(weaponPoint.Id, modelInstance);
 
         // Synced weapons appear without the spawn effect used for respawns.
         if (isSync)

@@ -202,6 +202,8 @@ public class BattleJobTests : IDisposable
         {
             var me = Unit(MyId).transform;
             var ground = me.position.y;
+            var hurt = Engine.GetField<WidgetAnimator>(Engine.GetField<HitVisualizer>(UnityEngine.Object.FindObjectOfType<BattleWindow>(), "_hitVisualizer"), "_animator").gameObject;
+            Assert.False(hurt.activeSelf);
             game.Type("click _jumpController", "wait 0.4");
             Assert.True(me.position.y > ground + 1, "in the air");
             game.Type("click _jumpController");
@@ -212,12 +214,18 @@ public class BattleJobTests : IDisposable
             bob.Await("hpChange", senderId: bob.Id);
             var nick = Unit(MyId).Nick;
             game.WaitFor("\"" + nick + "\" \"70\"");
+            Assert.True(hurt.activeSelf);
             game.Type("click _emotionController", "wait 0.5", "click _actionController", "wait 2");
             Assert.Equal((int)Battle_EffectType.Emotion, bob.All("effect", MyId).Single().GetInt("effectType"));
             Assert.Empty(bob.All("hpChange", MyId));
             var heal = bob.Await("hpChange", senderId: MyId);
             Assert.Equal((MyId, MyId, 20f), (heal.GetInt("id"), heal.GetInt("targetId"), heal.GetFloat("amount")));
             game.WaitFor("\"" + nick + "\" \"90\"");
+            // Walking off the edge of the ground after the landing starts the fall from rest.
+            Walk(game, me.position + Vector3.right * 100f, () => me.position.y < ground - 0.01f, "off the edge");
+            var edge = me.position.y;
+            game.Type("wait 0.1");
+            Assert.True(me.position.y > edge - 0.6f, "fell " + (edge - me.position.y) + " in 0.1 s");
         }
     }
 
@@ -228,6 +236,19 @@ public class BattleJobTests : IDisposable
         {
             var weapons = Engine.GetField<Dictionary<int, WeaponModelBase>>(UnityEngine.Object.FindObjectOfType<WeaponsHandler>(), "_battleWeapons");
             Assert.False(Shown("_throwController"));
+            // Another sync, and a respawn at a point whose weapon is in place, add no second weapon there.
+            var sync = new SFSObject();
+            var bareHands = new SFSObject();
+            bareHands.PutInt("spawnPointId", 0);
+            sync.PutSFSArray("weaponsList", new SFSArray());
+            sync.GetSFSArray("weaponsList").AddSFSObject(bareHands);
+            EventController.Instance.GetEvent<Battle_WeaponsListUpdatedEvent>().Publish(new Battle_WeaponsListUpdatedEvent(sync));
+            var respawn = new SFSObject();
+            respawn.PutSFSObject("weapon", new SFSObject());
+            respawn.GetSFSObject("weapon").PutInt("spawnPointId", 1);
+            EventController.Instance.GetEvent<Battle_WeaponRespawnEvent>().Publish(new Battle_WeaponRespawnEvent(respawn));
+            var objects = (List<GameObject>)typeof(Engine).GetField("_objects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(weapons.Count, objects.Count(o => o.GetComponent<WeaponModelBase>() != null));
             Walk(game, weapons[1].transform.position, () => Shown("_interactionController"), "the interact button");
             game.Type("click _interactionController");
             Assert.Equal(1, bob.Await("weaponDelete").GetInt("spawnPointId"));
@@ -439,23 +460,7 @@ public class BattleJobTests : IDisposable
             stat.Init();
             var players = new SFSArray();
             foreach (var (id, kills, deaths) in new[] { (1, 0, 2), (2, 1, 0), (3, 0, 1), (4, 0, 1) })
-            {
-                var player = new SFSObject();
-                player.PutInt("id", id);
-                player.PutSFSObject("publicInfo", new SFSObject());
-                player.PutFloat("health", 100f);
-                player.PutSFSObject("currentWeapon", new SFSObject());
-                player.PutInt("spawnPointId", 0);
-                player.PutInt("kills", kills);
-                player.PutInt("deaths", deaths);
-                foreach (var key in new[] { "position", "rotation" })
-                {
-                    var zero = new SFSArray();
-                    for (int i = 0; i < 3; i++) zero.AddFloat(0f);
-                    player.PutSFSArray(key, zero);
-                }
-                players.AddSFSObject(player);
-            }
+                players.AddSFSObject(PlayerData(id, kills, deaths));
             var sync = new SFSObject();
             sync.PutSFSArray("playersList", players);
             EventController.Instance.GetEvent<Battle_PlayersListUpdatedEvent>().Publish(new Battle_PlayersListUpdatedEvent(sync));
@@ -468,7 +473,53 @@ public class BattleJobTests : IDisposable
             dead.PutSFSObject("targetPublicInfo", new SFSObject());
             EventController.Instance.GetEvent<Battle_PlayerDeadEvent>().Publish(new Battle_PlayerDeadEvent(dead));
             Assert.Equal(new[] { 2, 1, 4, 3 }, stat.CurrentStat.Select(entry => entry.Id));
+
+            // Killed by oneself: the one entry gains the kill and the death.
+            dead.PutInt("id", 3);
+            dead.PutInt("targetId", 3);
+            EventController.Instance.GetEvent<Battle_PlayerDeadEvent>().Publish(new Battle_PlayerDeadEvent(dead));
+            Assert.Equal((1, 2), stat.CurrentStat.Where(entry => entry.Id == 3).Select(entry => (entry.Kills, entry.Deaths)).Single());
             stat.DeInit();
+        }
+    }
+
+    /// <summary>A player as the server sends it in a sync or a respawn.</summary>
+    private static SFSObject PlayerData(int id, int kills = 0, int deaths = 0)
+    {
+        var player = new SFSObject();
+        player.PutInt("id", id);
+        player.PutSFSObject("publicInfo", new SFSObject());
+        player.PutFloat("health", 100f);
+        player.PutSFSObject("currentWeapon", new SFSObject());
+        player.PutInt("spawnPointId", 0);
+        player.PutInt("kills", kills);
+        player.PutInt("deaths", deaths);
+        foreach (var key in new[] { "position", "rotation" })
+        {
+            var zero = new SFSArray();
+            for (int i = 0; i < 3; i++) zero.AddFloat(0f);
+            player.PutSFSArray(key, zero);
+        }
+        return player;
+    }
+
+    [Fact]
+    public void BagUseAndOwnRespawnBeforeTheBagArrivesDoNothing()
+    {
+        using (var game = new GameDriver())
+        {
+            game.ToMenuAsGuest();
+            var bag = new UserBagController();
+            Dictionary<string, int> received = null;
+            bag.BagUpdated += counts => received = counts;
+            bag.Init();
+            bag.UseItemFromBag(Fire);
+            var respawn = new SFSObject();
+            respawn.PutSFSObject("player", PlayerData(MyId));
+            EventController.Instance.GetEvent<Battle_PlayerRespawnEvent>().Publish(new Battle_PlayerRespawnEvent(respawn));
+            Assert.Null(received);
+            game.WaitUntil(() => received != null, "the bag");
+            bag.Deinit();
         }
     }
 
@@ -491,6 +542,22 @@ public class BattleJobTests : IDisposable
         Assert.Equal("c", Killers());
         Engine.Execute("wait 1.05");
         Assert.Equal("", Killers());
+        Engine.Reset();
+    }
+
+    [Fact]
+    public void CameraSetToAPointAfterFollowingAFighterGoesToThePoint()
+    {
+        Engine.Reset();
+        var camera = new GameObject("Camera").AddComponent<CameraController>();
+        var fighter = new GameObject("Fighter").transform;
+        fighter.position = new Vector3(10f, 0f, 0f);
+        camera.Init(fighter);
+        camera.Deinit();
+        camera.Init(new Vector3(-10f, 0f, 0f));
+        Engine.Execute("wait 3");
+        Assert.True(Engine.GetField<Transform>(camera, "_cameraWrapper").position.x < -9f);
+        camera.Deinit();
         Engine.Reset();
     }
 
