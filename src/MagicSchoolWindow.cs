@@ -135,7 +135,7 @@ public class MagicSchoolWindow : UIWindowBase
             // The no-op action keeps ActionButtonHandler from invoking a null delegate, even
             // though the button is non-interactable here.
             _magicToolTip.Show(LocalizationManager.Instance.GetLocalization(tooltipLocalization), 
-                               LocalizationManager.Instance.GetLocalization(GetItemPrice(selectedWidget.AssociatedItemInfo)),
+                               GetItemPrice(selectedWidget.AssociatedItemInfo),
                                () => { }, 
                                selectedWidget.transform,
                                true);
@@ -149,8 +149,7 @@ public class MagicSchoolWindow : UIWindowBase
     }
 
     /// <summary>
-    /// The blocker stays up until fresh user info arrives; if either promise rejects, no handler
-    /// here lowers it.
+    /// The blocker stays up until fresh user info arrives, or until either promise rejects.
     /// </summary>
     private void BuyMagic()
     {
@@ -163,7 +162,7 @@ public class MagicSchoolWindow : UIWindowBase
 
         EntryPoint.Instance.MagicBroker.UpgradeMagic(currentMagicId, previousMagicId)
                                        .Then(() => EntryPoint.Instance.NetworkCommandChain.GetUserPublicInfo())
-                                       .Then(eventData => OnUserPublicInfoReceived(eventData));
+                                       .Then(eventData => OnUserPublicInfoReceived(eventData), exception => UnblockUI());
     }
 
     private void BlockUI()

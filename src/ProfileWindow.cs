@@ -177,10 +177,16 @@ public class ProfileWindow : UIWindowBase
         _busy = true;
 
         // The leaderboard name is set only after the server accepts the profile; if either step
-        // rejects, _busy stays true and the loading window stays up.
+        // rejects, the error is shown and the window can be left again.
         EntryPoint.Instance.NetworkCommandChain.UpdateUserPublicInfo(userNick, modelColor, modelId)
                                                .Then(eventData => EntryPoint.Instance.LeaderboardService.SetUserName(userNick))                                               
-                                               .Done(() => OpenNextWindow(leaveToMainWindow));
+                                               .Done(() => OpenNextWindow(leaveToMainWindow), exception =>
+                                               {
+                                                   _busy = false;
+                                                   GameUIController.HideLoadingWindow();
+                                                   GameUIController.ShowConfirmationWindow("window.confirmation.update_user_data_error",
+                                                                                           exception.Message, null, () => { });
+                                               });
     }
 
     private void OpenNextWindow(bool leaveToMainWindow)

@@ -159,10 +159,9 @@ public class ShopWindow : UIWindowBase
 		// replaced.
 		EntryPoint.Instance.NetworkCommandChain.UpdateUserPublicInfo(_userInfo.Nick, _userInfo.ModelColor, appearence.ProductId).Done((eventData) =>
 				{
-					// The promise resolves only when the update completes; nothing here rejects
-					// it, so it stays pending if the update never succeeds.
+					// The promise resolves when the update completes and rejects when it fails.
 					applyAppearencePromise.Resolve(newAppearenceProduct);
-				});
+				}, applyAppearencePromise.Reject);
 		return applyAppearencePromise;
 	}
 	

@@ -124,6 +124,19 @@ public class LobbyJobTests
             game.WaitFor("GameMenuWindow:");
             Assert.Equal(("Alice", 0.25f, "soft_appearence_granny"), (account.PublicInfo.GetUtfString("nick"),
                 account.PublicInfo.GetFloat("color"), account.PublicInfo.GetUtfString("modelId")));
+
+            // A leaderboard that cannot take the name: each leave shows the error and may be tried again.
+            GameDriver.CutLeaderboard();
+            game.Type("click _profileButton");
+            game.WaitFor("_nickField=\"Alice\"");
+            foreach (var button in new[] { "_backButton", "_leaderButton" })
+            {
+                game.Type("click " + button);
+                game.WaitFor("\"" + GameDriver.Text("window.confirmation.update_user_data_error") + "\" \"The leaderboard cannot be reached\"");
+                game.WaitFor("[_acceptButton]");
+                game.Type("click _acceptButton", "wait 0.2");
+            }
+            Assert.DoesNotContain("GameMenuWindow:", game.Output.Substring(game.Output.LastIndexOf("ProfileWindow:")));
         }
     }
 
@@ -218,6 +231,13 @@ public class LobbyJobTests
             game.WaitFor("\"600 gold\"");
             game.Type("click _magicSchoolButton");
             game.WaitFor("<soft_magic_fire_00_locked> [_button#1] <soft_magic_fire_01_locked> [_button#2]");
+            // The server refuses while the window still shows the old gold: the window is not left blocked.
+            var blocker = Engine.GetField<GameObject>(GameUIController.GetWindowInstance("MagicSchoolWindow"), "_mammyBlocker");
+            account.PublicInfo.PutInt("gold", 0);
+            game.Type("click _button#1", "click _actionButton");
+            Assert.True(blocker.activeSelf);
+            game.WaitUntil(() => !blocker.activeSelf, "the blocker lowered");
+            account.PublicInfo.PutInt("gold", 600);
             game.Type("click _button#1", "click _actionButton");
             game.WaitFor("\"400 gold\"");
             game.Type("click _button#2");
