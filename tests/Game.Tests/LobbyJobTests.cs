@@ -128,6 +128,7 @@ public class LobbyJobTests
             // A leaderboard that cannot take the name: each leave shows the error and may be tried again.
             GameDriver.CutLeaderboard();
             game.Type("click _profileButton");
+            game.WaitFor("Received getUserPublicInfo");
             game.WaitFor("_nickField=\"Alice\"");
             foreach (var button in new[] { "_backButton", "_leaderButton" })
             {
