@@ -25,7 +25,7 @@ public class BackgroundMusicController
 
     public void RestartMusic()
     {
-        var musicToPlay = GetMusicToPlay(EntryPoint.Instance.GameSinManager.CurrentSceneType);
+        var musicToPlay = GetMusicToPlay(EntryPoint.Instance.GameSceneManager.CurrentSceneType);
         PlayBackgroundMusic(musicToPlay);
     }
 

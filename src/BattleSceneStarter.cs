@@ -47,7 +47,7 @@ public class BattleSceneStarter : MonoBehaviour {
     
     // Context must hold "mapId" and "battleWindow"; "fullRoomName" selects a buddy join and
     // "buddies" sends a room notice to friends.
-    var context = EntryPoint.Instance.GameSinManager.CurrentSceneContext;
+    var context = EntryPoint.Instance.GameSceneManager.CurrentSceneContext;
     
     var mapId = (string) context["mapId"];
     
@@ -84,7 +84,7 @@ public class BattleSceneStarter : MonoBehaviour {
   /// players are already wired.
   /// </summary>
   private void OnMatchFound(Room room) {        
-    var context = EntryPoint.Instance.GameSinManager.CurrentSceneContext;
+    var context = EntryPoint.Instance.GameSceneManager.CurrentSceneContext;
     var battleRoom = room;
     var battleWindow = (BattleWindow) context["battleWindow"];
     var inputController = battleWindow.InputController;
@@ -148,7 +148,7 @@ public class BattleSceneStarter : MonoBehaviour {
   private void SkipToLobby() {
     var context = new Dictionary<string, object>();
     context.Add("returnFromBattle", true);
-    EntryPoint.Instance.GameSinManager.ChangeScene(GameSceneType.Lobby, context);
+    EntryPoint.Instance.GameSceneManager.ChangeScene(GameSceneType.Lobby, context);
   }
 
   private int CompareRoomsByName(Room x, Room y) {

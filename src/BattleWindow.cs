@@ -146,7 +146,7 @@ public class BattleWindow : UIWindowBase
         // Subsystems are torn down before the scene changes, while their references are still
         // valid.
         DeInit();
-        EntryPoint.Instance.GameSinManager.ChangeScene(GameSceneType.Lobby, DataContext);
+        EntryPoint.Instance.GameSceneManager.ChangeScene(GameSceneType.Lobby, DataContext);
     }
 
     public PlayerVisualInfo GetPlayerVisualInfo()

@@ -63,7 +63,7 @@ public class BuddyFightMatcher
         };
 
         GameUIController.ShowLoadingWindow();
-        EntryPoint.Instance.GameSinManager.ChangeScene(mapSceneType, data);
+        EntryPoint.Instance.GameSceneManager.ChangeScene(mapSceneType, data);
     }
 
     private GameSceneType GetMapTypeById(string mapId)

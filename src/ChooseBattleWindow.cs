@@ -103,7 +103,7 @@ public class ChooseBattleWindow : UIWindowBase
         }
 
         GameUIController.ShowLoadingWindow();
-        EntryPoint.Instance.GameSinManager.ChangeScene(mapBundle, mapData);
+        EntryPoint.Instance.GameSceneManager.ChangeScene(mapBundle, mapData);
     }
 
     private void BackButtonHandler()

@@ -37,7 +37,7 @@ public class EntryPoint : MonoBehaviour {
   
   public IStoreFront StoreFront { get; private set; }
   
-  public GameSceneManager GameSinManager { get; private set; }
+  public GameSceneManager GameSceneManager { get; private set; }
   
   public MagicBroker MagicBroker { get; private set; }
 
@@ -107,7 +107,7 @@ public class EntryPoint : MonoBehaviour {
     this.TimerManager = new TimerManager();
     this.Trimmer = new TextTrimmer();
     
-    this.GameSinManager = new GameSceneManager();
+    this.GameSceneManager = new GameSceneManager();
     
     this.NetworkFacade = new NetworkFacade();
     this.InitNetworkFacade();
@@ -131,7 +131,7 @@ public class EntryPoint : MonoBehaviour {
     this.RateUs = new RateUs(GameConstants.RateUsUrl);
     this.DevUs = new DevUs(GameConstants.DevUsUrl);
     
-    this._buddyFightMatcher = new BuddyFightMatcher(this.GameSinManager, this.NetworkFacade);
+    this._buddyFightMatcher = new BuddyFightMatcher(this.GameSceneManager, this.NetworkFacade);
     this._buddyFightMatcher.Init();
     
     this.LeaderboardService = new LeaderboardService(GameConstants.TitleId);
@@ -298,7 +298,7 @@ public class EntryPoint : MonoBehaviour {
     this._networkDispatcher.Dispose();
     this.NetworkFacade.Deinit();
     this.NetworkCommandChain.Dispose();
-    this.GameSinManager.Dispose();
+    this.GameSceneManager.Dispose();
     this._storePersister.Dispose();
     this._billingManager.Dispose();
     this.MagicBroker.Dispose();

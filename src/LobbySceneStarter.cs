@@ -15,10 +15,10 @@ public class LobbySceneStarter : MonoBehaviour {
   }
   
   void Start() {
-    var returnFromBattle = EntryPoint.Instance.GameSinManager.CurrentSceneContext.ContainsKey("returnFromBattle");
+    var returnFromBattle = EntryPoint.Instance.GameSceneManager.CurrentSceneContext.ContainsKey("returnFromBattle");
     
     if (returnFromBattle) {
-      var context = EntryPoint.Instance.GameSinManager.CurrentSceneContext;
+      var context = EntryPoint.Instance.GameSceneManager.CurrentSceneContext;
       var kills = 0;
       if (context.ContainsKey("kills")) {
         // A missing "kills" entry counts as 0, which still gets added and never passes either

@@ -337,7 +337,7 @@ public class BuddyJobTests
             game.Type("wait 0.3", "click _acceptButton");
             game.WaitFor("BattleWindow:");
             Assert.Equal("bbbbb|2", MyRoom(game));
-            Assert.Equal(GameSceneType.BattleTwo, EntryPoint.Instance.GameSinManager.CurrentSceneType);
+            Assert.Equal(GameSceneType.BattleTwo, EntryPoint.Instance.GameSceneManager.CurrentSceneType);
 
             bob.Message("bbbbb|2", MyLogin);
             game.Type("wait 1");
@@ -367,7 +367,7 @@ public class BuddyJobTests
             Assert.True(Time.time - start >= GameConstants.MatchMakingRetryCount * GameConstants.MatchMakingRetryTime);
             game.Type("click _acceptButton");
             game.WaitFor("GameMenuWindow:");
-            Assert.Equal(GameSceneType.Lobby, EntryPoint.Instance.GameSinManager.CurrentSceneType);
+            Assert.Equal(GameSceneType.Lobby, EntryPoint.Instance.GameSceneManager.CurrentSceneType);
         }
     }
 }

@@ -53,7 +53,7 @@ public class LobbyJobTests
     private static void ReturnFromBattle(GameDriver game, int kills, string shows)
     {
         var starter = UnityEngine.Object.FindObjectOfType<LobbySceneStarter>();
-        EntryPoint.Instance.GameSinManager.ChangeScene(GameSceneType.Lobby,
+        EntryPoint.Instance.GameSceneManager.ChangeScene(GameSceneType.Lobby,
             new Dictionary<string, object> { { "returnFromBattle", true }, { "kills", kills } });
         game.WaitUntil(() => starter == null, "the lobby scene again");
         game.Type("wait 0.2");
