@@ -2,7 +2,7 @@ using System;
 using RSG;
 
 public class NetworkCommandChain : IDisposable {
-    private NetworkFacade _networkFacage;
+    private NetworkFacade _networkFacade;
 
     /// <summary>
     /// Each request type keeps a single pending promise, so a second call before the reply replaces
@@ -16,7 +16,7 @@ public class NetworkCommandChain : IDisposable {
         EventController.Instance.GetEvent<Lobby_GetUserPublicInfoEvent>().Subscribe(OnGetUserPublicInfoReceived);
         EventController.Instance.GetEvent<Lobby_UpdateUserPublicInfoEvent>().Subscribe(OnUserPublicInfoUpdated);
         EventController.Instance.GetEvent<Lobby_GetServerVersionEvent>().Subscribe(OnGetServerVersionReceived);
-        _networkFacage = networkFacade;
+        _networkFacade = networkFacade;
     }
 
     public IPromise<float> GetServerVersion() {
@@ -25,7 +25,7 @@ public class NetworkCommandChain : IDisposable {
 
         int actorId = EntryPoint.Instance.UserModel.Id;
         Lobby_GetServerVersionCommand com = new Lobby_GetServerVersionCommand(actorId);
-        _networkFacage.SendCommand(com);
+        _networkFacade.SendCommand(com);
 
         return _serverVersionPromise;
     }
@@ -42,7 +42,7 @@ public class NetworkCommandChain : IDisposable {
         int actorId = EntryPoint.Instance.UserModel.Id;
         // Asks for the local user's own info: the actor and the target are the same id.
         Lobby_GetUserPublicInfoCommand com = new Lobby_GetUserPublicInfoCommand(actorId, actorId);
-        _networkFacage.SendCommand(com);
+        _networkFacade.SendCommand(com);
     }
 
     private void OnGetUserPublicInfoReceived(Lobby_GetUserPublicInfoEvent data) {
@@ -65,7 +65,7 @@ public class NetworkCommandChain : IDisposable {
     private void ApplyUserPublicInfo(string nick, float modelColor, string modelId) {
         int actorId = EntryPoint.Instance.UserModel.Id;
         Lobby_UpdateUserPublicInfoCommand com = new Lobby_UpdateUserPublicInfoCommand(actorId, nick, modelColor, modelId);
-        _networkFacage.SendCommand(com);
+        _networkFacade.SendCommand(com);
     }
 
     private void OnUserPublicInfoUpdated(Lobby_UpdateUserPublicInfoEvent data) {
