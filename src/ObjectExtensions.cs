@@ -3,9 +3,9 @@ using System.Reflection;
 
 public static class ObjectExtensions {
   /// <summary>
-  /// Returns true when the reference is not null; the name is the reverse of what the result means.
+  /// Returns true when the reference is not null.
   /// </summary>
-  public static bool IsNull(this object reference, string referenceName) {
+  public static bool IsNotNull(this object reference, string referenceName) {
     if (reference == null) {
       var st = new StackTrace();
       var sf = st.GetFrame(1);
