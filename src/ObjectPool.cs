@@ -111,7 +111,7 @@ internal class Pool : IDisposable
 
         if (_inactive.Count == 0)
         {
-            obj = GameObject.Instantiate(_prefab) as GameObject;
+            obj = GameObject.Instantiate(_prefab);
             obj.name = String.Format("{0} ({1})", _prefab.name, _idCounter++);
             obj.AddComponent<PoolMember>().Init(this);
             _bornObjects.Add(obj);
