@@ -260,14 +260,11 @@ public class EntryPoint : MonoBehaviour {
   /// </summary>
   private void OnLoginFailed(Exception exception) {
     if (exception.Data.Contains("connectionError")) {
-      var titleHash = "window.confirmation.connection_error";
-      var messageHash = "window.confirmation.connection_error_message";
-      Action onAccept = Instance.Exit;
       GameUIController.ShowConfirmationWindow(
-        titleHash,
-        messageHash,
+        "window.confirmation.connection_error",
+        "window.confirmation.connection_error_message",
         null,
-        onAccept,
+        Instance.Exit,
         null
       );
     } else {

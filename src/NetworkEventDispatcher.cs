@@ -191,10 +191,8 @@ public class NetworkEventDispatcher : IDisposable
     private void OnConnectionLost(string reason)
     {
         // These are localization keys, not display text; the confirmation window resolves them.
-        var title = "window.confirmation.connection_lost";
-        var body = "window.confirmation.connection_lost_message";
-        var ok = new Action(EntryPoint.Instance.Exit);
-        GameUIController.ShowConfirmationWindow(title, body, null, ok, null);
+        GameUIController.ShowConfirmationWindow("window.confirmation.connection_lost",
+            "window.confirmation.connection_lost_message", null, EntryPoint.Instance.Exit, null);
     }
 
     private void OnUserPublicMessageReceived(ISFSObject data)
