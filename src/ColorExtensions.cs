@@ -36,7 +36,6 @@ public static class ColorExtensions {
     var secondColor = colors[secondIndex];
     var ratio = (value % segment) / segment;
 
-    var resultColor = Color.Lerp(firstColor, secondColor, ratio);
-    return resultColor;
+    return Color.Lerp(firstColor, secondColor, ratio);
   }
 }

@@ -53,8 +53,7 @@ public class ObjectPool : IDisposable
     {
         Init(prefab);
 
-        GameObject instance = _pools[prefab].Spawn(Vector3.zero, Quaternion.identity);
-        return instance;
+        return _pools[prefab].Spawn(Vector3.zero, Quaternion.identity);
     }
 
     /// <summary>

@@ -107,8 +107,7 @@ public class PublicInfoHelper
 	{
 		if (userPublicInfo.ContainsKey("gold"))
 		{
-			int gold = userPublicInfo.GetInt("gold");
-			return gold;
+			return userPublicInfo.GetInt("gold");
 		}
 
 		return 0;
