@@ -58,9 +58,7 @@ public class NetworkGate : IDisposable
 
     private void SendCommandLocal(NetworkCommandBase command)
     {
-        string name = command.CommandName;
-        ISFSObject data = command.ToSFS();
-        DispatchCommandAnswer(name, data);
+        DispatchCommandAnswer(command.CommandName, command.ToSFS());
     }
 
     #region Network methods
@@ -85,8 +83,7 @@ public class NetworkGate : IDisposable
     public void BindResponse(string cmd, Action<ISFSObject> handler)
     {
         EnsureResponse(cmd);
-        var list = _boundActions[cmd];
-        list.Add(handler);
+        _boundActions[cmd].Add(handler);
     }
 
     /// <summary>
@@ -95,8 +92,7 @@ public class NetworkGate : IDisposable
     public void UnbindResponse(string cmd, Action<ISFSObject> handler)
     {
         EnsureResponse(cmd);
-        var list = _boundActions[cmd];
-        list.Remove(handler);
+        _boundActions[cmd].Remove(handler);
     }
 
     private void EnsureResponse(string cmd)
@@ -163,8 +159,7 @@ public class NetworkGate : IDisposable
 
     private void SetCommandBlock(NetworkCommandBase command)
     {
-        string hashCode = command.SequenceHash;
-        _fastLoopCommands.Add(hashCode);
+        _fastLoopCommands.Add(command.SequenceHash);
     }
     #endregion Fast loop command support
 
