@@ -17,14 +17,12 @@ public class SubscribeProperty
     /// </summary>
     public void SubscribeToProperty<T>(string propertyName, Action<T, T> callback)
     {
-        var list_ = EnsureProperties<T>(propertyName, _properties);
-        list_.Add(callback);
+        EnsureProperties<T>(propertyName, _properties).Add(callback);
     }
 
     public void SubscribeToEvent<T>(string eventName, Action<T> callback)
     {
-        var list_ = EnsureEvents<T>(eventName, _events);
-        list_.Add(callback);
+        EnsureEvents<T>(eventName, _events).Add(callback);
     }
 
     /// <summary>
@@ -33,14 +31,12 @@ public class SubscribeProperty
     /// </summary>
     public void UnsubscribeFromProperty<T>(string propertyName, Action<T, T> callback)
     {
-        var list_ = EnsureProperties<T>(propertyName, _delayedProperties);
-        list_.Add(callback);
+        EnsureProperties<T>(propertyName, _delayedProperties).Add(callback);
     }
 
     public void UnsubscribeFromEvent<T>(string eventName, Action<T> callback)
     {
-        var list_ = EnsureEvents<T>(eventName, _delayedEvents);
-        list_.Add(callback);
+        EnsureEvents<T>(eventName, _delayedEvents).Add(callback);
     }
 
     public void SetProperty<T>(ref T field, T value, string propertyName)
@@ -60,45 +56,45 @@ public class SubscribeProperty
     {
         // The callback list must not be changed during this loop; subscribing from inside a
         // callback throws.
-        var list_ = EnsureProperties<T>(propertyName, _properties);
-        foreach (var call in list_)
+        var callbacks = EnsureProperties<T>(propertyName, _properties);
+        foreach (var call in callbacks)
         {
             call(oldValue, newValue);
         }
-        var list1_ = EnsureProperties<T>(propertyName, _delayedProperties);
+        var removedCallbacks = EnsureProperties<T>(propertyName, _delayedProperties);
 
         // Deferred removals apply only after every callback has run, so each callback receives the
         // current change.
-        foreach (var call in list1_)
+        foreach (var call in removedCallbacks)
         {
-            list_.Remove(call);
+            callbacks.Remove(call);
         }
-        list1_.Clear();
+        removedCallbacks.Clear();
     }
 
     private void TriggerEvent<T>(string eventName, T eventData)
     {
-        var list_ = EnsureEvents<T>(eventName, _events);
-        foreach (var call in list_)
+        var callbacks = EnsureEvents<T>(eventName, _events);
+        foreach (var call in callbacks)
         {
             call(eventData);
         }
-        var list1_ = EnsureEvents<T>(eventName, _delayedEvents);
+        var removedCallbacks = EnsureEvents<T>(eventName, _delayedEvents);
 
-        foreach (var call in list1_)
+        foreach (var call in removedCallbacks)
         {
-            list_.Remove(call);
+            callbacks.Remove(call);
         }
-        list1_.Clear();
+        removedCallbacks.Clear();
     }
 
-    private List<Action<T, T>> EnsureProperties<T>(string protertyName, Dictionary<string, object> properties)
+    private List<Action<T, T>> EnsureProperties<T>(string propertyName, Dictionary<string, object> properties)
     {
-        if (!properties.ContainsKey(protertyName))
+        if (!properties.ContainsKey(propertyName))
         {
-            properties.Add(protertyName, new List<Action<T, T>>());
+            properties.Add(propertyName, new List<Action<T, T>>());
         }
-        List<Action<T, T>> callbackList = properties[protertyName] as List<Action<T, T>>;
+        List<Action<T, T>> callbackList = properties[propertyName] as List<Action<T, T>>;
         if (callbackList == null)
             throw new Exception("Wrong property subscription type.");
         return callbackList;
