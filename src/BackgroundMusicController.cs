@@ -61,7 +61,7 @@ public class BackgroundMusicController
 
     private void PlayBackgroundMusic(string clipName)
     {
-        string channel = SoundModifier.GetModifiedChannelName(BackgroundMusicChannelName, 0);
+        string channel = SoundModifier.GetModifiedChannelName(BackgroundMusicChannelName, SoundModifier.DefaultChannelId);
         string clip = SoundModifier.GetModifiedClipName(clipName, 1);
         // The clip actually requested is "background_" followed by the modified clip name, on the
         // modified background channel.

@@ -186,8 +186,8 @@ public class EntryPoint : MonoBehaviour {
     this.SoundManager = new SoundManager(_soundSource, _clipSource, TimerManager);
     
     // Saved volumes are 0..1; 0.5 is used when no value has been stored yet.
-    var bgLevel = UnityEngine.PlayerPrefs.GetFloat("bgLevel", 0.5f);
-    var fxLevel = UnityEngine.PlayerPrefs.GetFloat("fxLevel", 0.5f);
+    var bgLevel = UnityEngine.PlayerPrefs.GetFloat(SettingsWindow.BGLevelPackingKey, SettingsWindow.DefaultBGLevel);
+    var fxLevel = UnityEngine.PlayerPrefs.GetFloat(SettingsWindow.FXLevelPackingKey, SettingsWindow.DefaultFXLevel);
 
     this.SoundManager.SetVolume(VolumeLayer.Background, bgLevel);
     this.SoundManager.SetVolume(VolumeLayer.Effect, fxLevel);
