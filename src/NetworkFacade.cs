@@ -51,10 +51,10 @@ public class NetworkFacade
     /// Must be called before any other member, because they all go through _networkCore or
     /// _networkGate.
     /// </summary>
-    public void Init(NetworkParams authParam)
+    public void Init(NetworkParams networkParams)
     {
-        _networkParams = authParam;
-        _networkCore = new NetworkCore(authParam.Host, authParam.Port, authParam.ExtensionId, authParam.ExtensionClass, authParam.RoomGroupId, authParam.RoomMemberCount, authParam.DontLogCommands);
+        _networkParams = networkParams;
+        _networkCore = new NetworkCore(networkParams.Host, networkParams.Port, networkParams.ExtensionId, networkParams.ExtensionClass, networkParams.RoomGroupId, networkParams.RoomMemberCount, networkParams.DontLogCommands);
         _networkGate = new NetworkGate(_networkCore);
         _networkCore.UserJoinRoom += OnUserJoinRoom;
         _networkCore.UserExitRoom += OnUserExitRoom;
