@@ -26,26 +26,26 @@ public class TimerManager : ITimerManager
     {
         // Expired timers are removed before their callbacks run, so a callback can set the same
         // timer again; one that an earlier callback dropped is skipped.
-        List<string> toRemove_ = new List<string>();
+        List<string> expiredTimers = new List<string>();
         foreach (var kvp in _timerTimes)
         {
-            string hashCode_ = kvp.Key;
-            var hackyFloat_ = kvp.Value;
-            hackyFloat_.hackyFloat -= deltaTime;
+            string timerHash = kvp.Key;
+            var timeLeft = kvp.Value;
+            timeLeft.hackyFloat -= deltaTime;
             // A timer fires on the first update where its remaining time drops below zero, not
             // when it reaches exactly zero.
-            if (hackyFloat_.hackyFloat < 0)
+            if (timeLeft.hackyFloat < 0)
             {
-                toRemove_.Add(hashCode_);
+                expiredTimers.Add(timerHash);
             }
         }
-        foreach (var hashCode_ in toRemove_)
+        foreach (var timerHash in expiredTimers)
         {
-            Action<string> action_;
-            if (!_timerActions.TryGetValue(hashCode_, out action_)) continue;
-            _timerActions.Remove(hashCode_);
-            _timerTimes.Remove(hashCode_);
-            action_(hashCode_);
+            Action<string> timerAction;
+            if (!_timerActions.TryGetValue(timerHash, out timerAction)) continue;
+            _timerActions.Remove(timerHash);
+            _timerTimes.Remove(timerHash);
+            timerAction(timerHash);
         }
     }
 
