@@ -63,9 +63,9 @@ public class ObjectPool : IDisposable
     {
         if (_pools != null)
         {
-            foreach (var poolPair in _pools.Values)
+            foreach (var pool in _pools.Values)
             {
-                poolPair.Dispose();
+                pool.Dispose();
             }
         }
         _pools = null;
