@@ -134,7 +134,7 @@ public class UnitModelOriginal : UnitModelBase
             _movementVector += Physics.gravity * _gravitySpeed * Time.fixedDeltaTime;
         }
 
-        CollisionFlags collisionFalgs = _characterController.Move(_movementVector * Time.fixedDeltaTime);
+        _characterController.Move(_movementVector * Time.fixedDeltaTime);
     }
 
     public override bool IsOriginal () {
@@ -345,7 +345,7 @@ public class UnitModelOriginal : UnitModelBase
         if (!includingMe)
         {
             // Units are compared by UserId, not by object identity.
-            enemies.RemoveAll(new System.Predicate<UnitModelBase>(enemy => enemy.UserId == UserId));
+            enemies.RemoveAll(enemy => enemy.UserId == UserId);
         }
 
         return enemies;
