@@ -78,7 +78,7 @@ public class InputController : MonoBehaviour
             // The block is set before anything is invoked, so handlers reacting to the emotion
             // cannot start another one.
             _blocked = true;
-            _timer.FireAfter(3.0f);
+            _timer.FireAfter(PlayersHandler.EmotionTime);
 
             // A zero direction stops movement before the emotion. Stick input is dropped while
             // blocked, so without this the last direction would persist.

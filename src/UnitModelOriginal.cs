@@ -256,7 +256,7 @@ public class UnitModelOriginal : UnitModelBase
     public override void Emotion()
     {
         // The heal arrives 3 s after the roar effect is sent.
-        _emotionTimer.FireAfter(3f);
+        _emotionTimer.FireAfter(PlayersHandler.EmotionTime);
         BattleEffectData battleEffectData = new BattleEffectData(Battle_EffectType.Emotion, _emotionTriggerName, _vectorZero);
         SendEffect(battleEffectData);
     }
@@ -272,7 +272,7 @@ public class UnitModelOriginal : UnitModelBase
     {
         // Health is measured against 100. Example: Health 90 restores 10, and Health 50 is capped
         // at 20. Full health sends nothing.
-        var countOfMissingHealthToMax = 100 - Health;
+        var countOfMissingHealthToMax = PlayersHandler.DefaultHealth - Health;
         var countHpToRestore = countOfMissingHealthToMax > _maxHealthFullfilment ? _maxHealthFullfilment : countOfMissingHealthToMax;
 
         if (countOfMissingHealthToMax > 0)
