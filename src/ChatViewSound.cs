@@ -39,7 +39,7 @@ public class ChatViewSound : MonoBehaviour
         {
             // Channel index 0 and clip index 1 pick the modified names used for the notification;
             // the clip name then gets a "chat_" prefix.
-            var channelName = SoundModifier.GetModifiedChannelName(ChatNotificationChannelName, 0);
+            var channelName = SoundModifier.GetModifiedChannelName(ChatNotificationChannelName, SoundModifier.DefaultChannelId);
             var clipName = SoundModifier.GetModifiedClipName(MessageAddedClipName, 1);
             _soundManager.PlaySound(channelName, "chat_" + clipName, false);
         }

@@ -30,7 +30,7 @@ public class MonsterKeyViewSound : MonoBehaviour
 
     private void OnMonsterKeySpawnPublished(bool extraData)
     {
-        var modifiedChannel = SoundModifier.GetModifiedChannelName(WeaponChannelName, 0);
+        var modifiedChannel = SoundModifier.GetModifiedChannelName(WeaponChannelName, SoundModifier.DefaultChannelId);
         var modifiedClip = SoundModifier.GetModifiedClipName(SpawnClipName, 1);
         _soundManager.PlaySound(modifiedChannel, "monster_" + modifiedClip, false);
     }
