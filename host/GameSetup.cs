@@ -237,7 +237,7 @@ public static class GameSetup
             BattleFinishController.ApplaudChanelName + "_" + BattleFinishController.ApplaudClipName,
             ChatViewSound.ChatNotificationChannelName + "_" + ChatViewSound.MessageAddedClipName,
             WeaponViewSound.WeaponChannelName + "_" + WeaponViewSound.SpawnClipName,
-            MonsterKeyViewSound.WeaponChannelName + "_" + MonsterKeyViewSound.SpawnClipName,
+            MonsterKeyViewSound.MonsterChannelName + "_" + MonsterKeyViewSound.SpawnClipName,
         };
         effects.AddRange(new[] { "fire", "water", "wind", "earth", "default" }.Select(magic => MagicReceiver.MagicChannelName + "_" + magic));
         effects.AddRange(Enumerable.Range(0, PiggyRewarder.FragsLimit).Select(i => PiggyRewarder.ClipName + "_" + i));

@@ -5,7 +5,7 @@ public class MonsterKeyViewSound : MonoBehaviour
     /// <summary>
     /// Key sounds use channel id 0, so they are not tied to any player.
     /// </summary>
-    public const string WeaponChannelName = "monster";
+    public const string MonsterChannelName = "monster";
 	public const string SpawnClipName = "spawn";
 
     private ISoundManager _soundManager;
@@ -30,7 +30,7 @@ public class MonsterKeyViewSound : MonoBehaviour
 
     private void OnMonsterKeySpawnPublished(bool extraData)
     {
-        var modifiedChannel = SoundModifier.GetModifiedChannelName(WeaponChannelName, SoundModifier.DefaultChannelId);
+        var modifiedChannel = SoundModifier.GetModifiedChannelName(MonsterChannelName, SoundModifier.DefaultChannelId);
         var modifiedClip = SoundModifier.GetModifiedClipName(SpawnClipName, 1);
         _soundManager.PlaySound(modifiedChannel, "monster_" + modifiedClip, false);
     }
