@@ -20,7 +20,7 @@ public class CameraController : MonoBehaviour
 
     private bool _inited;
 
-    private int _cachedLayerIndex;
+    private int _environmentLayerMask;
     private int _currentZoomIndex;
 
     /// <summary>
@@ -105,7 +105,7 @@ public class CameraController : MonoBehaviour
     private void CacheEnvironmentLayer()
     {
         // GetMask returns a bit mask, which is what Raycast takes as its layer argument.
-        _cachedLayerIndex = LayerMask.GetMask(GameConstants.EnvironmentLayer);
+        _environmentLayerMask = LayerMask.GetMask(GameConstants.EnvironmentLayer);
     }
 
     private void UpdateShifts()
@@ -114,7 +114,7 @@ public class CameraController : MonoBehaviour
 
         // Casts from the clear camera spot toward the target. The nearest preset is about 14.1
         // units away, so an 11-unit ray never reaches the target.
-        if (Physics.Raycast(target + _clearPosition, -_clearPosition, _threshold, _cachedLayerIndex))
+        if (Physics.Raycast(target + _clearPosition, -_clearPosition, _threshold, _environmentLayerMask))
         {
             _shiftVector = _dirtyPosition;
             _shiftRotation = _dirtyRotation;

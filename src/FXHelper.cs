@@ -8,7 +8,7 @@ public class FXHelper
 {
     // Fields
     private static int _fxCounter;
-    private static int _cachedLayerIndex = LayerMask.GetMask(GameConstants.EnvironmentLayer);
+    private static int _environmentLayerMask = LayerMask.GetMask(GameConstants.EnvironmentLayer);
     private static float _raycastDistance = 10f;
     /// <summary>
     /// The ray starts 5 units above the position and reaches 10, so ground up to 5 below is found.
@@ -23,7 +23,7 @@ public class FXHelper
     public static FXWrapper PlaceFXUnder(Vector3 position, string fxName)
     {
         var fxInstance = FXPoolCollector.Instance.GetFXInstance(fxName);
-        if (Physics.Raycast(position + Vector3.up * _firingShift, Vector3.down, out var hitInfo, _raycastDistance, _cachedLayerIndex))
+        if (Physics.Raycast(position + Vector3.up * _firingShift, Vector3.down, out var hitInfo, _raycastDistance, _environmentLayerMask))
             fxInstance.transform.position = hitInfo.point + Vector3.up * _placementShift;
         else
             fxInstance.transform.position = position;
