@@ -63,16 +63,16 @@ public class WeaponsHandler : MonoBehaviour
             modelInstance.HandleSpawn();
     }
 
-    private void RemoveWeapon(int instanceId)
+    private void RemoveWeapon(int weaponPointId)
     {
-        if (!GetWeapon(instanceId, out var weaponModel)) return;
+        if (!GetWeapon(weaponPointId, out var weaponModel)) return;
         weaponModel.HandleDeath();
-        _battleWeapons.Remove(instanceId);
+        _battleWeapons.Remove(weaponPointId);
     }
 
-    private bool GetWeapon(int instanceId, out WeaponModelBase weaponModel)
+    private bool GetWeapon(int weaponPointId, out WeaponModelBase weaponModel)
     {
-        return _battleWeapons.TryGetValue(instanceId, out weaponModel);
+        return _battleWeapons.TryGetValue(weaponPointId, out weaponModel);
     }
 
     private void OnDestroy()
