@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Entities.Variables;
 using UnityEngine;
 
 /// <summary>
@@ -246,9 +245,8 @@ public class PlayersHandler : MonoBehaviour
     {
         // Expects a user variable "data" holding an object with an int "id"; a missing variable
         // throws.
-        var defaultUserData = (ISFSObject)((Variable)user.GetVariable("data")).Value;
-        const string userId = "id";
-        return defaultUserData.GetInt(userId);
+        var defaultUserData = (ISFSObject)user.GetVariable("data").Value;
+        return defaultUserData.GetInt("id");
     }
 
     /// <summary>
