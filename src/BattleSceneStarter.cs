@@ -67,8 +67,7 @@ public class BattleSceneStarter : MonoBehaviour {
   }
 
   private void BroadcastFight(List<Buddy> readyBuddies, string roomName) {
-    var fullBroadcastMessage = roomName;
-    this.SendMessageToBuddies(fullBroadcastMessage, readyBuddies);
+    this.SendMessageToBuddies(roomName, readyBuddies);
   }
 
   private void SendMessageToBuddies(String fullBroadcastMessage, List<Buddy> readyBuddies) {
@@ -85,13 +84,12 @@ public class BattleSceneStarter : MonoBehaviour {
   /// </summary>
   private void OnMatchFound(Room room) {        
     var context = EntryPoint.Instance.GameSceneManager.CurrentSceneContext;
-    var battleRoom = room;
     var battleWindow = (BattleWindow) context["battleWindow"];
     var inputController = battleWindow.InputController;
     var magicController = battleWindow.MagicController;
     
     this._playersHandler.Init(
-      battleRoom,
+      room,
       this._battleZone,
       inputController,
       magicController,
@@ -107,7 +105,7 @@ public class BattleSceneStarter : MonoBehaviour {
     BuddiesSupport(context, room);
 
     var battleWindowContext = new Dictionary<string, object>();
-    battleWindowContext.Add("battleRoom", battleRoom);   
+    battleWindowContext.Add("battleRoom", room);   
     GameUIController.ChangeWindow("BattleWindow", battleWindowContext);
   }
 
