@@ -140,13 +140,13 @@ public class BattleWindow : UIWindowBase
     private void OnLeaveRoomSuccess()
     {
         // The lobby scene reads "returnFromBattle" and "kills" from this context.
-        var DataContext = new Dictionary<string, object>();
-        DataContext.Add("returnFromBattle", true);
-        DataContext.Add("kills", _userFinalKills);
+        var lobbyContext = new Dictionary<string, object>();
+        lobbyContext.Add("returnFromBattle", true);
+        lobbyContext.Add("kills", _userFinalKills);
         // Subsystems are torn down before the scene changes, while their references are still
         // valid.
         DeInit();
-        EntryPoint.Instance.GameSceneManager.ChangeScene(GameSceneType.Lobby, DataContext);
+        EntryPoint.Instance.GameSceneManager.ChangeScene(GameSceneType.Lobby, lobbyContext);
     }
 
     public PlayerVisualInfo GetPlayerVisualInfo()
