@@ -43,9 +43,9 @@ public class ChatModel
     private void OnUserPublicMessage(Battle_UserPublicMessageEvent data)
     {
         // Any text in square brackets marks a message as technical, so it is not shown in chat.
-        bool hasContainsTechnicalMessage = Regex.IsMatch(data.Message, "\\[(.*)\\]");
+        bool isTechnicalMessage = Regex.IsMatch(data.Message, "\\[(.*)\\]");
 
-        if (hasContainsTechnicalMessage)
+        if (isTechnicalMessage)
         {
             return;
         }
