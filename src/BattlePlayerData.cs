@@ -40,12 +40,9 @@ public class BattlePlayerData {
         ISFSArray positionData = sfsPlayer.GetSFSArray("position");
         ISFSArray rotationData = sfsPlayer.GetSFSArray("rotation");
 
-        Vector3 position = new Vector3(positionData.GetFloat(0), positionData.GetFloat(1), positionData.GetFloat(2));
+        Position = new Vector3(positionData.GetFloat(0), positionData.GetFloat(1), positionData.GetFloat(2));
         Vector3 rotationEuler = new Vector3(rotationData.GetFloat(0), rotationData.GetFloat(1), rotationData.GetFloat(2));
         // Rotation arrives as Euler degrees and is stored as a quaternion.
-        Quaternion rotation = Quaternion.Euler(rotationEuler);
-
-        Position = position;
-        Rotation = rotation;
+        Rotation = Quaternion.Euler(rotationEuler);
     }
 }

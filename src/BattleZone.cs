@@ -15,9 +15,7 @@ public class BattleZone : MonoBehaviour
     public Transform GetSpawnPointByIndex(int index)
     {
         index = index % _spawnPoints.Count;
-        Transform result = _spawnPoints[index];
-
-        return result;
+        return _spawnPoints[index];
     }
 
     /// <summary>
@@ -36,9 +34,7 @@ public class BattleZone : MonoBehaviour
     public MonsterKeyPoint GetMonsterKeyPointById(int index)
     {
         index = index % _monsterPoints.Count;
-        MonsterKeyPoint result = _monsterPoints[index];
-
-        return result;
+        return _monsterPoints[index];
     }
 
     /// <summary>

@@ -12,7 +12,6 @@ public class Battle_MonsterKeyTakeCommand : NetworkCommandBase {
 	}
 
 	public override ISFSObject ToSFS() {
-		ISFSObject obj = base.ToSFS();
-		return obj;
+		return base.ToSFS();
 	}
 }

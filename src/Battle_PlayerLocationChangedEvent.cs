@@ -12,20 +12,15 @@ public class Battle_PlayerLocationChangedEvent {
 
     public Battle_PlayerLocationChangedEvent(ISFSObject data)
 	{
-        int actorId = data.GetInt("id");
+        ActorId = data.GetInt("id");
         ISFSArray positionData = data.GetSFSArray("position");
         ISFSArray rotationData = data.GetSFSArray("rotation");
         TimeStamp = data.GetFloat("timeStamp");
 
         // Position and rotation arrays must each hold at least three floats, in x, y, z order.
-        Vector3 position = new Vector3(positionData.GetFloat(0), positionData.GetFloat(1), positionData.GetFloat(2));
+        Position = new Vector3(positionData.GetFloat(0), positionData.GetFloat(1), positionData.GetFloat(2));
         Vector3 rotationEuler = new Vector3(rotationData.GetFloat(0), rotationData.GetFloat(1), rotationData.GetFloat(2));
         // The server sends rotation as Euler angles in degrees; they become a quaternion here.
-        Quaternion rotation = Quaternion.Euler(rotationEuler);
-
-
-        ActorId = actorId;
-        Position = position;
-        Rotation = rotation;
+        Rotation = Quaternion.Euler(rotationEuler);
     }
 }

@@ -52,8 +52,7 @@ public class EmojiModel
     #region Private
     private bool ValidateEmoji(string source)
     {
-        var isExists = !string.IsNullOrEmpty(source);
-        return isExists;
+        return !string.IsNullOrEmpty(source);
     }
     #endregion
 
