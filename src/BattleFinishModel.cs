@@ -8,11 +8,11 @@ public class BattleFinishModel
 {
     public event Action<StatEntry> WinnerAnnounced = (a) => { };
 
-    private StatEntry _battleFinishPlayer = null;
+    private StatEntry _winner = null;
 
     public void SetWinner(StatEntry winner)
     {
-        _battleFinishPlayer = winner;
-        WinnerAnnounced(_battleFinishPlayer);
+        _winner = winner;
+        WinnerAnnounced(_winner);
     }
 }
