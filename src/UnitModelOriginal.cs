@@ -305,20 +305,20 @@ public class UnitModelOriginal : UnitModelBase
 
     private void SendAttack(int enemyId, float damage)
     {
-        Battle_ChangePlayerHPCommand battle_ChangePlayerHP = new Battle_ChangePlayerHPCommand(UserId, enemyId, damage);
-        EntryPoint.Instance.NetworkFacade.SendCommand(battle_ChangePlayerHP);
+        Battle_ChangePlayerHPCommand command = new Battle_ChangePlayerHPCommand(UserId, enemyId, damage);
+        EntryPoint.Instance.NetworkFacade.SendCommand(command);
     }
 
     private void SendThrow()
     {
-        Battle_PlayerThrowCommand battle_PlayerThrow = new Battle_PlayerThrowCommand(UserId, transform.position, transform.forward);
-        EntryPoint.Instance.NetworkFacade.SendCommand(battle_PlayerThrow);
+        Battle_PlayerThrowCommand command = new Battle_PlayerThrowCommand(UserId, transform.position, transform.forward);
+        EntryPoint.Instance.NetworkFacade.SendCommand(command);
     }
 
     private void SendEffect(BattleEffectData battleEffectData)
     {
-        Battle_PlayPlayerEffectCommand battle_PlayPlayerEffect = new Battle_PlayPlayerEffectCommand(UserId, battleEffectData);
-        EntryPoint.Instance.NetworkFacade.SendCommand(battle_PlayPlayerEffect);
+        Battle_PlayPlayerEffectCommand command = new Battle_PlayPlayerEffectCommand(UserId, battleEffectData);
+        EntryPoint.Instance.NetworkFacade.SendCommand(command);
     }
 
     #endregion
