@@ -5,19 +5,19 @@ using Sfs2X.Entities;
 public class BuddyFightMatcher 
 {
     /// <summary>
-    /// Full room names take the form "seek|mapId"; the same separator must be used by
+    /// Full room names take the form "prefix|mapId"; the same separator must be used by
     /// SimpleRoomResolver.
     /// </summary>
     public const char RoomSeparator = '|';
 
-    private readonly GameSceneManager _sinManager;
+    private readonly GameSceneManager _sceneManager;
     private readonly NetworkFacade _connection;
 
     private string _activeMessage;
 
-    public BuddyFightMatcher(GameSceneManager sinManager, NetworkFacade connection)
+    public BuddyFightMatcher(GameSceneManager sceneManager, NetworkFacade connection)
     {
-        _sinManager = sinManager;
+        _sceneManager = sceneManager;
         _connection = connection;
     }
 
@@ -29,7 +29,7 @@ public class BuddyFightMatcher
     private void OnMessageReceived(string message, Buddy buddy)
     {
         // Invites are only shown while in the lobby; one arriving mid-battle is dropped.
-        if (_sinManager.CurrentSceneType != GameSceneType.Lobby) return;
+        if (_sceneManager.CurrentSceneType != GameSceneType.Lobby) return;
 
         // Only the latest invite is kept, so a newer message replaces one still awaiting
         // confirmation.
@@ -48,18 +48,18 @@ public class BuddyFightMatcher
         // The message must hold at least one separator or the index below throws; parts beyond the
         // second are ignored.
         string[] parts = _activeMessage.Split(RoomSeparator);
-        string seek = parts[0];
-        string destiny = parts[1];
+        string roomPrefix = parts[0];
+        string mapId = parts[1];
 
         // Map ids outside 0 to 3 give GameSceneType.None.
-        GameSceneType mapSceneType = GetMapTypeById(destiny);
+        GameSceneType mapSceneType = GetMapTypeById(mapId);
         UIWindowBase battleWindow = GameUIController.GetWindowInstance("BattleWindow");
 
         Dictionary<string, object> data = new Dictionary<string, object>
         {
-            {"mapId", destiny },
+            {"mapId", mapId },
             {"battleWindow", battleWindow},
-            {"fullRoomName", seek + RoomSeparator + destiny}
+            {"fullRoomName", roomPrefix + RoomSeparator + mapId}
         };
 
         GameUIController.ShowLoadingWindow();
