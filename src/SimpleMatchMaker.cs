@@ -4,14 +4,14 @@ using Sfs2X.Entities;
 using UnityEngine;
 
 public class SimpleMatchMaker : IMatchMaker {
-    private IRoomNameResolver _generator;
+    private IRoomNameResolver _resolver;
     private IRoomProvider _provider;
-    private IRoomFinder _selector;
+    private IRoomFinder _finder;
 
     public SimpleMatchMaker(IRoomFinder finder, IRoomNameResolver resolver, IRoomProvider provider) {
-        _selector = finder;
+        _finder = finder;
         _provider = provider;
-        _generator = resolver;
+        _resolver = resolver;
     }
 
     /// <summary>
@@ -26,10 +26,10 @@ public class SimpleMatchMaker : IMatchMaker {
         RSG.IPromise<Room> promise;
         // An empty or null result means no open room on this map, so a fresh one is created under
         // a new name.
-        string roomName = _selector.FindRoom(rooms, seekMapName);
+        string roomName = _finder.FindRoom(rooms, seekMapName);
 
         if (string.IsNullOrEmpty(roomName)) {
-            roomName = _generator.SeekToFull(seekMapName);
+            roomName = _resolver.SeekToFull(seekMapName);
             promise = _provider.CreateRoom(roomName);
         } else {
             promise = _provider.JoinRoom(roomName);

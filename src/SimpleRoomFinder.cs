@@ -8,8 +8,8 @@ using UnityEngine;
 public class SimpleRoomFinder : IRoomFinder {
     private IRoomNameResolver _nameResolver;
 
-    public SimpleRoomFinder(IRoomNameResolver generator) {
-        _nameResolver = generator;
+    public SimpleRoomFinder(IRoomNameResolver nameResolver) {
+        _nameResolver = nameResolver;
     }
 
     public string FindRoom(IEnumerable<Room> rooms, string seekMapName) {
