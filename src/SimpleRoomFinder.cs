@@ -39,9 +39,8 @@ public class SimpleRoomFinder : IRoomFinder {
         string full = room.Name;
         string seek = _nameResolver.FullToSeek(full);
         RoomVariable variable = room.GetVariable("hasMonsterModeStarted");
-        Variable var = variable;
         // A missing variable counts as not started; a present one is cast to bool.
-        bool monsterModeStarted = (var != null && (bool)var.Value);
+        bool monsterModeStarted = (variable != null && (bool)variable.Value);
         // A room is acceptable only if its map matches, a seat is free and monster mode has not
         // begun.
         return ((seekMapName == seek) 
