@@ -86,8 +86,8 @@ public class MagicSchoolWindow : UIWindowBase
         // Assumes the Fire entry exists and has at least one item; otherwise the lookup or index
         // throws.
         var fireMagic = MagicInfoHelper.GetAllMagic()[MagicType.Fire];
-        var fuckingMagic = fireMagic[0];
-        _magicItemPreview.Refresh(fuckingMagic);
+        var firstMagic = fireMagic[0];
+        _magicItemPreview.Refresh(firstMagic);
     }
 
     private void ReloadView(Dictionary<string, int> userBag, int userGold)
