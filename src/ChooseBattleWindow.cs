@@ -80,7 +80,7 @@ public class ChooseBattleWindow : UIWindowBase
 
     private void FightButtonHandler()
     {
-        GameSceneType mapBundle = GetMapTypeById(_mapId);
+        GameSceneType mapSceneType = GetMapTypeById(_mapId);
 
         // 1 - battle window
         var battleWindow = GameUIController.GetWindowInstance("BattleWindow");
@@ -103,7 +103,7 @@ public class ChooseBattleWindow : UIWindowBase
         }
 
         GameUIController.ShowLoadingWindow();
-        EntryPoint.Instance.GameSceneManager.ChangeScene(mapBundle, mapData);
+        EntryPoint.Instance.GameSceneManager.ChangeScene(mapSceneType, mapData);
     }
 
     private void BackButtonHandler()
