@@ -30,8 +30,8 @@ public class PagerBase<T>
         {
             var startIndex = this._currentPageIndex * this._pageSize;
             // True when a full page fits; e.g. 7 items with page size 3 give pages of 3, 3 and 1.
-            var availableCount = this._dataSource.Count >= startIndex + this._pageSize;
-            return this._dataSource.GetRange(startIndex, availableCount ? this._pageSize : this._dataSource.Count - this._currentPageIndex * this._pageSize);
+            var isFullPage = this._dataSource.Count >= startIndex + this._pageSize;
+            return this._dataSource.GetRange(startIndex, isFullPage ? this._pageSize : this._dataSource.Count - this._currentPageIndex * this._pageSize);
         }
     }
 
