@@ -21,7 +21,7 @@ public class ItemInfoCache
 			{
 				List<SoftProduct> products = EntryPoint.Instance.StoreFront.GetSoftProducts();
 				List<string> productsIds = products.ConvertAll(softProduct => softProduct.ProductId);
-				_allItemInfos = productsIds.ConvertAll(softProduct => EntryPoint.Instance.ItemInfoProvider.GetItemInfo(softProduct));
+				_allItemInfos = productsIds.ConvertAll(productId => EntryPoint.Instance.ItemInfoProvider.GetItemInfo(productId));
 			}
 			return _allItemInfos;
 		}
