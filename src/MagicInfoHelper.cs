@@ -16,7 +16,7 @@ public class MagicInfoHelper
 	{
 		Dictionary<MagicType, ItemInfoWrapper> magicMemo = new Dictionary<MagicType, ItemInfoWrapper>();
 
-		foreach (MagicType magicType in Enum.GetValues(typeof(MagicType)).Cast<MagicType>())
+		foreach (MagicType magicType in Enum.GetValues(typeof(MagicType)))
 		{
 			ItemInfoWrapper magicInfo = GetMagicByType(magicType, userBag);
 			magicMemo.Add(magicType, magicInfo);
