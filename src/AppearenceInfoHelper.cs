@@ -49,7 +49,7 @@ public class AppearenceInfoHelper
 	/// </summary>
 	public static bool HaveDefaultModelColor(float modelColor)
 	{
-		return Mathf.Approximately(modelColor, -1f);
+		return Mathf.Approximately(modelColor, PublicInfoHelper.DefaultColor);
 	}
 
 	/// <summary>
