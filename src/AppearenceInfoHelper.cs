@@ -29,8 +29,7 @@ public class AppearenceInfoHelper
 	public static List<ItemInfo> GetCharacterAppearence(Dictionary<string, int> bag)
 	{
 		List<string> appearenceIds = CommonInfoHelper.GetSpecificItems(bag.Keys.ToList(), AppearencePrefix);
-		var appearenceInfos = appearenceIds.ConvertAll(appearenceItem => EntryPoint.Instance.ItemInfoProvider.GetItemInfo(appearenceItem));
-		return appearenceInfos;
+		return appearenceIds.ConvertAll(appearenceItem => EntryPoint.Instance.ItemInfoProvider.GetItemInfo(appearenceItem));
 	}
 
 	/// <summary>
