@@ -14,7 +14,7 @@ public class SimpleRoomResolver : IRoomNameResolver {
     }
 
     public string FullToSeek(string roomName) {
-        string[] parts = roomName.Split('|');
+        string[] parts = roomName.Split(BuddyFightMatcher.RoomSeparator);
         // Assumes the name contains the separator; a name without one throws.
         return parts[1];
     }
