@@ -19,12 +19,10 @@ public class Lobby_UpdateUserPublicInfoCommand : NetworkCommandBase {
 	public override ISFSObject ToSFS() {
 		ISFSObject obj = base.ToSFS();
 		ISFSObject userParams = new SFSObject();
-		// These literals must match the DataNick, DataColor, DataModelId and DataPublicInfo
-		// constants of Lobby_GetUserPublicInfoCommand.
-		userParams.PutUtfString("nick", _nick);
-		userParams.PutFloat("color", _colorIndex);
-		userParams.PutUtfString("modelId", _modelId);
-		obj.PutSFSObject("publicInfo", userParams);
+		userParams.PutUtfString(Lobby_GetUserPublicInfoCommand.DataNick, _nick);
+		userParams.PutFloat(Lobby_GetUserPublicInfoCommand.DataColor, _colorIndex);
+		userParams.PutUtfString(Lobby_GetUserPublicInfoCommand.DataModelId, _modelId);
+		obj.PutSFSObject(Lobby_GetUserPublicInfoCommand.DataPublicInfo, userParams);
 		return obj;
 	}
 }
