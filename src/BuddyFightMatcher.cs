@@ -53,7 +53,7 @@ public class BuddyFightMatcher
 
         // Map ids outside 0 to 3 give GameSceneType.None.
         GameSceneType mapSceneType = GetMapTypeById(mapId);
-        UIWindowBase battleWindow = GameUIController.GetWindowInstance("BattleWindow");
+        UIWindowBase battleWindow = GameUIController.GetWindowInstance(BattleWindow.WindowName);
 
         Dictionary<string, object> data = new Dictionary<string, object>
         {

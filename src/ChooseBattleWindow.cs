@@ -83,7 +83,7 @@ public class ChooseBattleWindow : UIWindowBase
         GameSceneType mapSceneType = GetMapTypeById(_mapId);
 
         // 1 - battle window
-        var battleWindow = GameUIController.GetWindowInstance("BattleWindow");
+        var battleWindow = GameUIController.GetWindowInstance(BattleWindow.WindowName);
 
         // 2 - bundle data
         var mapData = new Dictionary<string, object>

@@ -173,7 +173,7 @@ public class LeaderboardWindow : UIWindowBase
 	private void BackButtonHandler()
 	{
 		GameUIController.ShowLoadingWindow();
-		GameUIController.ChangeWindow("ProfileWindow");
+		GameUIController.ChangeWindow(ProfileWindow.WindowName);
 	}
 
 	public override void OnHideEnd()

@@ -96,12 +96,12 @@ public class ShopWindow : UIWindowBase
 	{
 		var dict = new Dictionary<string, object>
 		{
-			{"userBag", _userInfo.Bag},
-			{"userGold", _userGold}
+			{MagicSchoolWindow.UserBagPackingKey, _userInfo.Bag},
+			{MagicSchoolWindow.UserGoldPackingKey, _userGold}
 		};
 		// Passes the cached bag and gold so the training screen opens without another fetch;
 		// _userInfo must have arrived first.
-		GameUIController.ChangeWindow("MagicSchoolWindow", dict);
+		GameUIController.ChangeWindow(MagicSchoolWindow.WindowName, dict);
 	}
 
 	private void InitBillingPreviewWidgets (List<BillingProduct> billingProducts)
