@@ -82,10 +82,8 @@ public class ChooseBattleWindow : UIWindowBase
     {
         GameSceneType mapSceneType = GetMapTypeById(_mapId);
 
-        // 1 - battle window
         var battleWindow = GameUIController.GetWindowInstance(BattleWindow.WindowName);
 
-        // 2 - bundle data
         var mapData = new Dictionary<string, object>
         {
             { "mapId", _mapId },
