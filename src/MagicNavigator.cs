@@ -13,13 +13,13 @@ public class MagicNavigator : MonoBehaviour, IPointerDownHandler
     private string _targetTag;
 
     private Camera _actorCamera;
-    private int _cachedLayerMask;
+    private int _environmentLayerMask;
 
     public void Init(Camera camera)
     {
         _actorCamera = camera;
         // This is a layer mask bit value, not a layer index; the raycast expects a mask.
-        _cachedLayerMask = LayerMask.GetMask(GameConstants.EnvironmentLayer);
+        _environmentLayerMask = LayerMask.GetMask(GameConstants.EnvironmentLayer);
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -30,7 +30,7 @@ public class MagicNavigator : MonoBehaviour, IPointerDownHandler
 
         // Hits beyond 100 units or on other layers are ignored; only objects carrying _targetTag
         // count as targets.
-        if (Physics.Raycast(ray, out hit, 100.0f, _cachedLayerMask))
+        if (Physics.Raycast(ray, out hit, 100.0f, _environmentLayerMask))
         {
             if (hit.transform.CompareTag(_targetTag))
             {
