@@ -14,9 +14,9 @@ public class EmojiRecordWidget : ShifterItemBase
     private Image _emojiPicture;
 
     #region Public
-    public override void Init(object lameContext)
+    public override void Init(object itemContext)
     {
-        var context = lameContext as EmojiRecordContext;
+        var context = itemContext as EmojiRecordContext;
 
         var isCastingSuccessed = context != null;
         if (!isCastingSuccessed)

@@ -14,9 +14,9 @@ public class JournalRecord : ShifterItemBase
     private Text _victimText;
 
     #region Public
-    public override void Init(object lameContext)
+    public override void Init(object itemContext)
     {
-        var context = lameContext as JournalRecordContext;
+        var context = itemContext as JournalRecordContext;
 
         var isCastingSuccessed = context != null;
         if (!isCastingSuccessed)

@@ -25,7 +25,7 @@ public abstract class ShifterBase : MonoBehaviour
 		_expirationTimer.Fired += OnExpirationTimerFired;
 	}
 
-	public void AddItem(object itemLameContext)
+	public void AddItem(object itemContext)
 	{
 		ShifterItemBase newItem = GetCleanItem();
 		newItem.transform.SetParent(_shifterAnchor);
@@ -33,7 +33,7 @@ public abstract class ShifterBase : MonoBehaviour
 		newItem.transform.localPosition = Vector3.zero;
 		newItem.transform.localRotation = Quaternion.identity;
 
-		newItem.Init(itemLameContext);
+		newItem.Init(itemContext);
 
 		AddItemInternal(newItem);
 	}

@@ -5,5 +5,5 @@ using UnityEngine;
 /// </summary>
 public abstract class ShifterItemBase : MonoBehaviour
 {
-	public abstract void Init(object lameContext);
+	public abstract void Init(object itemContext);
 }
